@@ -21,6 +21,7 @@ using DesignPatternsWizard;
 using DesignPattterns;
 using System.Security.Principal;
 using System.Diagnostics.CodeAnalysis;
+using Process = System.Diagnostics.Process;
 
 namespace DesignPatterns
 {
@@ -114,10 +115,10 @@ namespace DesignPatterns
             base.Initialize();
 
             // For each command that we support add a menu command handler and create a command in the commandtable
-            AddDesignPatterns.Initialize(this, LocationsEnum.Project);
-            AddDesignPatternsTools.Initialize(this, LocationsEnum.Solution);
-            AddDesignPatternsNode.Initialize(this, LocationsEnum.Node);
-            AddDesignPatternsProject.Initialize(this, LocationsEnum.ProjectCondition);
+            AddDesignPatterns.Initialize(this, LocationsEnum.ContextProject);
+            AddDesignPatternsTools.Initialize(this, LocationsEnum.Tools);
+            AddDesignPatternsNode.Initialize(this, LocationsEnum.Item);
+            AddDesignPatternsProject.Initialize(this, LocationsEnum.MenuProject);
             AddDesignPatternsFolder.Initialize(this, LocationsEnum.Folder);
             AddDesignPatternsCode.Initialize(this, LocationsEnum.Code);
 
@@ -201,6 +202,7 @@ namespace DesignPatterns
                     else
                         _dteInitializer = null;
 
+                    HookDteEvents();
                 }
 
                 return _dte;
@@ -218,7 +220,7 @@ namespace DesignPatterns
                         return IntPtr.Zero;
 
 
-                    return new IntPtr(Dte.MainWindow.HWnd);
+                    return Dte.MainWindow.HWnd;
                 }
                 catch
                 {
@@ -238,7 +240,21 @@ namespace DesignPatterns
                 this._dteInitializer = new DteInitializer(shell, this.InitializeDTE);
             }
             else
+            {
                 _dteInitializer = null;
+                HookDteEvents();
+            }
+        }
+
+        private void HookDteEvents()
+        {
+            if (_dte == null || _solutionEvents != null)
+                return;
+            _solutionEvents = _dte.Events.SolutionEvents;
+            _solutionEvents.Opened += _solutionEvents_Opened;
+            _solutionEvents.BeforeClosing += _solutionEvents_BeforeClosing;
+            _selectionEvents = _dte.Events.SelectionEvents;
+            _selectionEvents.OnChange += _selectionEvents_OnChange;
         }
 
         Project TargetProject
@@ -325,6 +341,27 @@ namespace DesignPatterns
             Common.Logging.Instance.Log((int)LogOption.INFORM, "In Exec: ShowWizardWindow returned :{0}", bres);
         }
 
+        /// <summary>
+        /// The command is visible and enabled while no wizard is open and its project
+        /// (the active window's for the code window, else the selected one) has a language.
+        /// </summary>
+        internal void SetMenuAppearance(OleMenuCommand cmd, LocationsEnum location)
+        {
+            if (cmd == null)
+                return;
+            bool bShow = false;
+            try
+            {
+                Project prj = location == LocationsEnum.Code ? (Dte.ActiveWindow == null ? null : Dte.ActiveWindow.Project) : DTEUtils.GetSelectedProject(Dte);
+                bShow = _wizWindow == null && prj != null && DTEUtils.GuessProjectType(prj) != CodeLangEnum.None;
+            }
+            catch (Exception ex)
+            {
+                Common.Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in SetMenuAppearance :{0}", ex.Message);
+            }
+            cmd.Visible = cmd.Enabled = bShow;
+        }
+
         #endregion
 
         #region Events
@@ -332,12 +369,12 @@ namespace DesignPatterns
         private void wizForm_CanGeneratePattern(System.IServiceProvider isp, EventValidaton evval)
         {
             evval.ErrorMsg = null;
-            evval.Result = ResultEnum.Fail;
+            evval.Result = ResultEnum.UnknownError;
             int selIndex = evval.SelIndex;
 
             if (selIndex != 2)
             {
-                evval.Result = ResultEnum.OK;
+                evval.Result = ResultEnum.Success;
                 return;
             }
 
@@ -361,14 +398,14 @@ namespace DesignPatterns
 
             if (evval.Files == null)
             {
-                evval.Result = ResultEnum.OK;
+                evval.Result = ResultEnum.Success;
                 Common.Logging.Instance.Log((int)LogOption.WARNING, "In Connect.wizForm_CanGeneratePattern No Files found");
                 return;
             }
             foreach (string newfile in evval.Files)
             {
                 evval.Result = CanAddToProject(proj, newfile, lp, out evval.ErrorMsg);
-                if (evval.Result != ResultEnum.OK)
+                if (evval.Result != ResultEnum.Success)
                 {
                     Common.Logging.Instance.Log((int)LogOption.WARNING, "In Connect.wizForm_CanGeneratePattern failed to add file" + newfile);
                     return;
@@ -378,7 +415,7 @@ namespace DesignPatterns
 
         private static ResultEnum CanAddToProject(Project proj, string newfile, ILanguageProvider lp, out string ErrorMsg)
         {
-            ResultEnum res = ResultEnum.Fail;
+            ResultEnum res = ResultEnum.UnknownError;
             ErrorMsg = null;
 
             try
@@ -387,14 +424,14 @@ namespace DesignPatterns
                 {
                     ErrorMsg = "The Project reference is null";
                     Common.Logging.Instance.Log((int)LogOption.ERROR, ErrorMsg + " in Connect.CanAddToProject");
-                    return ResultEnum.Disabled;
+                    return ResultEnum.AutomationError;
                 }
 
                 if (lp == null)
                 {
                     ErrorMsg = "The Language Provider is null";
                     Common.Logging.Instance.Log((int)LogOption.ERROR, ErrorMsg + " in Connect.CanAddToProject");
-                    return ResultEnum.Fail;
+                    return ResultEnum.UnknownError;
                 }
 
                 newfile = Path.GetFileName(newfile);
@@ -402,7 +439,7 @@ namespace DesignPatterns
                 {
                     ErrorMsg = string.Format("The file '{0}' already exists in '{1}' project's folder", newfile, proj.Name);
                     Common.Logging.Instance.Log((int)LogOption.ERROR, "In Connect.CanAddToProject" + ErrorMsg);
-                    return ResultEnum.AlreadyExists;
+                    return ResultEnum.FileExists;
                 }
 
                 string ext = Path.GetExtension(newfile);
@@ -410,7 +447,7 @@ namespace DesignPatterns
                 {
                     ErrorMsg = string.Format("The  '{0}' extension is incompatible with project's Language provider'{1}'", ext, lp.ToString());
                     Common.Logging.Instance.Log((int)LogOption.ERROR, "In Connect.CanAddToProject" + ErrorMsg);
-                    return ResultEnum.Fail;
+                    return ResultEnum.BadFileExtension;
                 }
                 Common.Logging.Instance.Log((int)LogOption.INFORM, "In Connect.CanAddToProject proj.Kind :{0}, proj.Name = {1}, lang = {2}", proj.Kind, proj.Name, lp.ToString());
 
@@ -430,10 +467,10 @@ namespace DesignPatterns
                     ErrorMsg = string.Format("FileItem '{0}' already exists in the '{1}' project", newfile, proj.Name);
                     Common.Logging.Instance.Log((int)LogOption.ERROR, "In Connect.CanAddToProject" + ErrorMsg);
 
-                    return ResultEnum.AlreadyOpen;
+                    return ResultEnum.ItemExists;
                 }
 
-                res = ResultEnum.OK;
+                res = ResultEnum.Success;
             }
             catch (Exception ex)
             {
@@ -489,7 +526,7 @@ namespace DesignPatterns
         private void wizForm_GeneratePattern(System.IServiceProvider isp, EventGeneration evgen)
         {
             evgen.ErrorMsg = null;
-            evgen.Result = ResultEnum.Fail;
+            evgen.Result = ResultEnum.UnknownError;
             if (isp == null)
             {
                 evgen.ErrorMsg = "The Sender is null or not a IServiceProvider";
@@ -523,7 +560,7 @@ namespace DesignPatterns
 
                 evgen.Result = CanAddToProject(proj, ffn, lp, out evgen.ErrorMsg);
 
-                if (evgen.Result != ResultEnum.OK)
+                if (evgen.Result != ResultEnum.Success)
                 {
                     bretry = true;
                     Common.Logging.Instance.Log((int)LogOption.INFORM, "Can not add '{0}' to project because {1}", ffn, evgen.ErrorMsg);
@@ -534,12 +571,12 @@ namespace DesignPatterns
                         evgen.Result = ResultEnum.Retry;
                         break;
                     }
-                    evgen.Result = ResultEnum.OK;
+                    evgen.Result = ResultEnum.Success;
                     break;
                 }
             }
 
-            if (evgen.Result == ResultEnum.OK)
+            if (evgen.Result == ResultEnum.Success)
             {
                 switch (Common.Utils.OnlineResourcesDestination)
                 {
@@ -582,9 +619,9 @@ namespace DesignPatterns
                         Common.Logging.Instance.Log((int)LogOption.INFORM, "Unable to add ProjectItem");
                         if (MessageBox.Show(this, "Unable to add ProjectItem\r\nYou can atempt to resolve the conflicts before generating again.\r\nDo you want to retry?",
                                 "DesignPatterns generation error", MessageBoxButtons.RetryCancel, MessageBoxIcon.Question) == DialogResult.Retry)
-                            evgen.Result = ResultEnum.Disabled;
+                            evgen.Result = ResultEnum.AutomationError;
                         else
-                            evgen.Result = ResultEnum.OK;
+                            evgen.Result = ResultEnum.Success;
 
                         evgen.ErrorMsg = "Unable to add ProjectItem";
                         bFailed = true;
@@ -597,16 +634,16 @@ namespace DesignPatterns
                     if (File.Exists(fd.fileNameCopy))
                         File.Delete(fd.fileNameCopy);
 
-                    evgen.Result = ResultEnum.OK;
+                    evgen.Result = ResultEnum.Success;
                 }
                 catch (Exception ex)
                 {
                     Common.Logging.Instance.Log((int)LogOption.INFORM, "pi.Name thrown exception :{0}", ex.Message);
                     if (MessageBox.Show(this, ex.Message + "\r\nYou can atempt to resolve the conflicts before generating again.\r\nDo you want to retry?",
                         "DesignPatterns conflict", MessageBoxButtons.RetryCancel, MessageBoxIcon.Question) == DialogResult.Retry)
-                        evgen.Result = ResultEnum.Disabled;
+                        evgen.Result = ResultEnum.AutomationError;
                     else
-                        evgen.Result = ResultEnum.OK;
+                        evgen.Result = ResultEnum.Success;
 
                     evgen.ErrorMsg = ex.Message;
                     bFailed = true;
@@ -617,7 +654,7 @@ namespace DesignPatterns
                 }
                 finally
                 {
-                    if (evgen.Result != ResultEnum.OK)
+                    if (evgen.Result != ResultEnum.Success)
                     {
                         if (pi != null)
                         {
@@ -634,7 +671,7 @@ namespace DesignPatterns
 
                 }
 
-                if (evgen.Result != ResultEnum.OK)
+                if (evgen.Result != ResultEnum.Success)
                 {
                     if (File.Exists(fd.fileNameCopy))
                         File.Delete(fd.fileNameCopy);

@@ -559,7 +559,7 @@ namespace DesignPatternsWizard
 				//Road to take is to demand GetService(ILanguageProvider) from current LangProvider
 				var lp = _wizardPages.SelectedPattern.GetAsService<ILanguageProvider>();
 				var result = p.Validate(selInd, lp);
-				_buttonNext.Enabled = (result.Result == ResultEnum.SUCCESS);
+				_buttonNext.Enabled = (result.Result == ResultEnum.Success);
 				if (result.ErrorMsg != null && !_buttonNext.Enabled)// this override TemplatePattern.CanGenerate
 				{
 					_toolStripStatusLabel.Text = result.ErrorMsg;
@@ -656,7 +656,7 @@ namespace DesignPatternsWizard
 								var rst = new EventGeneration
 								{
 									LangProvider = lp,
-									Result = ResultEnum.FAILED,
+									Result = ResultEnum.UnknownError,
 									Url = _wizardPages.SelectedPattern.OnlineResources
 								};
 								// to distinguish between PhpDp & MVC, Plural & Singular
@@ -664,7 +664,7 @@ namespace DesignPatternsWizard
 
 								if (rst.Files == null || rst.Files.Length < 1)
 								{
-									rst.Result = ResultEnum.FAILED;
+									rst.Result = ResultEnum.UnknownError;
 									rst.ErrorMsg = string.Format("Can't generate from bad template");
 									_toolStripStatusLabel.Text = rst.ErrorMsg;
 									e.Cancel = true;
@@ -674,7 +674,7 @@ namespace DesignPatternsWizard
 								var pi = lp.GetAsService<IProjectInfo>();
 								pi.OnUpdateVSProject(this, rst);
 
-								e.Cancel = rst.Result != ResultEnum.SUCCESS;
+								e.Cancel = rst.Result != ResultEnum.Success;
 								// display errors - it's the only support left - to VSDesignpackage - the IPackageInstall
 								if (rst.ErrorMsg != null && e.Cancel)
 								{

@@ -15,10 +15,10 @@ namespace DesignPatterns
             this.ProjectName = pr.Name;
             this.FileName = pr.FileName;
             this.ProjectProperties = DTEUtils.GetProjectProperties(pr);
-            if (CodeLangEnum.CodeLangC == CodeLang && ProjectProperties != null && ProjectProperties["keyword"] == "ManagedCProj")
+            if (CodeLangEnum.NativeCpp == CodeLang && ProjectProperties != null && ProjectProperties["keyword"] == "ManagedCProj")
             {
                 //This an old Fashion Managed C++ project.
-                CodeLang = CodeLangEnum.MCPP;
+                CodeLang = CodeLangEnum.ManagedCpp;
             }
         }
         public override object GetService(Type serviceType)

@@ -208,13 +208,13 @@ namespace DesignPattterns
 
             if (window.Caption.Equals("Error List"))
             {
-                context = WindowPopupEnum.ErrorWindow;
+                context = WindowPopupEnum.ErrorList;
                 return (string)((dynamic)((_DTE)window.DTE).ActiveWindow.Object).SelectedItems[0].Description;
             }
 
             if (window.Caption.Contains("Solution Explorer"))
             {
-                context = WindowPopupEnum.SolutionWindow;
+                context = WindowPopupEnum.ReferenceItem;
                 var capt = window.Object as UIHierarchy;
                 if (capt != null)
                 {
@@ -236,11 +236,11 @@ namespace DesignPattterns
                 var s = Path.GetExtension(window.Caption).ToLower();
                 if (s == ".xaml")
                 {
-                    context = WindowPopupEnum.TextWindowXaml;
+                    context = WindowPopupEnum.XAMLEditor;
                 }
                 else
                 {
-                    context = WindowPopupEnum.TextWindow;
+                    context = WindowPopupEnum.CodeWindow;
                 }
 
                 var doc = ((_DTE)window.DTE).ActiveDocument;
@@ -361,9 +361,9 @@ namespace DesignPattterns
                         context.Suffix = supportedLangs.First().GetDescription();
 
                         // exception for c++
-                        if (context.ProjectInfo != null && context.ProjectInfo.CodeLang == CodeLangEnum.CPlusPlus)
+                        if (context.ProjectInfo != null && context.ProjectInfo.CodeLang == CodeLangEnum.ManagedCpp)
                         {
-                            context.Suffix = CodeLangEnum.CPlusPlus.GetDescription();
+                            context.Suffix = CodeLangEnum.ManagedCpp.GetDescription();
                         }
                     }
                 }
@@ -824,14 +824,14 @@ namespace DesignPattterns
                             case "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}":
                             case "{DB03555F-0C8B-43BE-9FF9-57896B3C5E56}":
                             case "{D59BE175-2ED0-4C54-BE3D-CDAA9F3214C8}":
-                                return CodeLangEnum.VbDotNet;
+                                return CodeLangEnum.VB;
 
                             case "{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}":
                                 if (string.Compare(proj.ProjectKeyword(), "ManagedCProj", true) == 0)
                                 {
-                                    return CodeLangEnum.CPlusPlus;
+                                    return CodeLangEnum.ManagedCpp;
                                 }
-                                return CodeLangEnum.Cpp;
+                                return CodeLangEnum.NativeCpp;
 
                             case "{F2A71F9B-5D33-465A-A702-920D77279786}":
                                 return CodeLangEnum.FSharp;
@@ -1107,7 +1107,7 @@ namespace DesignPattterns
                 switch (project.CodeModel.Language)
                 {
                     case CodeModelLanguageConstants.vsCMLanguageVB:
-                        lang = CodeLangEnum.VbDotNet;
+                        lang = CodeLangEnum.VB;
                         break;
                     case CodeModelLanguageConstants.vsCMLanguageCSharp:
                         lang = CodeLangEnum.CSharp;
@@ -1115,15 +1115,15 @@ namespace DesignPattterns
                     case CodeModelLanguageConstants.vsCMLanguageVC:
                         if (string.Compare(project.ProjectKeyword(), "ManagedCProj", true) == 0)
                         {
-                            lang = CodeLangEnum.CPlusPlus;
+                            lang = CodeLangEnum.ManagedCpp;
                         }
                         else
                         {
-                            lang = CodeLangEnum.Cpp;
+                            lang = CodeLangEnum.NativeCpp;
                         }
                         break;
                     case CodeModelLanguageConstants.vsCMLanguageMC:
-                        lang = CodeLangEnum.CPlusPlus;
+                        lang = CodeLangEnum.ManagedCpp;
                         break;
 
                     default:

@@ -43,7 +43,7 @@ namespace DesignPatternsWizard
 			ITemplatePattern crtPattern = _parentTabWizard.SelectedPattern;
 			if (crtPattern == null)
 			{
-				ev.Result = ResultEnum.Fail;
+				ev.Result = ResultEnum.UnknownError;
 				ev.ErrorMsg = "Corrupted pattern template";
 				return ev;
 			}
@@ -51,7 +51,7 @@ namespace DesignPatternsWizard
 			{
 				try
 				{
-					ev.Result = ResultEnum.License;
+					ev.Result = ResultEnum.UnlicensedLanguageProvider;
 					IWizardWindow wz = (_parentTabWizard as IServiceProvider).GetAsService<IWizardWindow>();
 					ev.ErrorMsg = crtPattern.CanGeneratePattern(wz) ? "Unlicensed pattern template.Restarting Visual Studio might fix it." : "Unlicensed pattern template";
 				}
@@ -69,7 +69,7 @@ namespace DesignPatternsWizard
 					ev.ErrorMsg = "Some File templates are missing";
 				else
 					ev.ErrorMsg = string.Format("'{0}' template file is missing", fsttFilesTemp.FileTemplate);
-				ev.Result = ResultEnum.Fail;
+				ev.Result = ResultEnum.MissingFileTemplate;
 				return ev;
 			}
 			ev.Files = crtPattern.TemplateFiles.Select(t => t.FileItemName);

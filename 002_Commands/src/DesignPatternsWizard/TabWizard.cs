@@ -156,6 +156,21 @@ namespace DesignPatternsWizard
         }
 
 	/// <summary>
+	/// The Win32 messages the wizard window looks at.
+	/// </summary>
+	internal enum Msg
+	{
+		WM_CREATE = 0x0001,
+		WM_DESTROY = 0x0002,
+		WM_ACTIVATE = 0x0006,
+		WM_CLOSE = 0x0010,
+		WM_QUIT = 0x0012,
+		WM_NCDESTROY = 0x0082,
+		WM_COMMAND = 0x0111,
+		WM_SYSCOMMAND = 0x0112
+	}
+
+	/// <summary>
 	/// Standard page interface that must be implemeted b each page.
 	/// </summary>
 	internal interface IPageWizard : IServiceProvider

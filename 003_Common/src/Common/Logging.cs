@@ -92,4 +92,12 @@ namespace Common
             w.Flush();
         }
     }
+
+    /// <summary>Logging levels</summary>
+    public enum LogOption
+    {
+        ERROR = 1,
+        WARNING = 2,
+        INFORM = 3
+    }
 }

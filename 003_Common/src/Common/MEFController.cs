@@ -251,7 +251,7 @@ namespace Common
             }
         }
         
-        internal void ReComposeParts()
+        public void ReComposeParts()
         {
             var catalog = _container.Catalog as AggregateCatalog;
             int cnt = 0, catcnt = 0;

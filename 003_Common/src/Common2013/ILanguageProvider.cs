@@ -250,7 +250,11 @@ namespace Common
         [Description("Type Script")]
         TypeScript = 0x10,
         [Description("F#")]
-        FSharp = 0x20
+        FSharp = 0x20,
+        [Description("JavaScript")]
+        JS = 0x40,
+        [Description("CSS")]
+        CSS = 0x80
     }
 
     [Flags]
@@ -271,7 +275,8 @@ namespace Common
         MissingFileTemplate,
         BadFileExtension,
         UnlicensedLanguageProvider,
-        UserCancelled
+        UserCancelled,
+        Retry
     }
 
     public enum StorageType : uint

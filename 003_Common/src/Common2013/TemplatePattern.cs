@@ -34,7 +34,7 @@ namespace Common
                                            }
                                            catch(Exception e)
                                            {
-                                               Logging.Instance.Log(LogLevelEnum.Warning, "static TemplatePattern: Can't find 3 letter culture for {0}, exception:{1}", culture.EnglishName, e.Message);
+                                               Logging.Instance.Log((int)LogOption.WARNING, "static TemplatePattern: Can't find 3 letter culture for {0}, exception:{1}", culture.EnglishName, e.Message);
                                                return null;
                                            }
                                        }).Where(s => s != null).ToArray();

@@ -14,6 +14,7 @@ using System.Text;
 namespace Common
 {
     public abstract class BaseLanguageProvider<R, T> :
+        ILanguageProvider,
         IServiceProvider,  // MUST implement
         IDisposable
         where R : class, IRepository, new()
