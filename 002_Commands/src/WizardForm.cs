@@ -579,6 +579,7 @@ namespace DesignPatternsWizard
 				_dataGridViewCustomParams.Columns["IsRuntime"].Visible = false;
 				_dataGridViewCustomParams.Columns["ArgumentName"].ReadOnly = true;
 				_dataGridViewCustomParams.Columns["Description"].ReadOnly = true;
+				_dataGridViewCustomParams.Columns["Value"].ReadOnly = false; // Mono binds an array read-only
 			}
 			if (_dataGridViewRuntimeParams.Tag != itp && itp.Arguments != null)
 			{
@@ -587,6 +588,7 @@ namespace DesignPatternsWizard
 				_dataGridViewRuntimeParams.Columns["IsRuntime"].Visible = false;
 				_dataGridViewRuntimeParams.Columns["ArgumentName"].ReadOnly = true;
 				_dataGridViewRuntimeParams.Columns["Description"].ReadOnly = true;
+				_dataGridViewRuntimeParams.Columns["Value"].ReadOnly = false; // Mono binds an array read-only
 			}
 		}
 		// move between tabs with corresponding filtering (show tabs or not)
@@ -904,6 +906,7 @@ namespace DesignPatternsWizard
 
 			// update the displayed items
 			_dataGridViewPatterns.DataSource = new SortableBindingList<ITemplatePattern>(lst);
+			ShowColumns(); // Mono's grid regenerates its columns for a new DataSource
 		}
 		#endregion //Filters stuff
 

@@ -5,9 +5,9 @@ using System.ComponentModel;
 namespace DesignPatternsWizard
 {
 	/// <summary>
-	/// A binding list the DataGridView can sort by any of its columns.
+	/// A binding list the DataGridView can sort by any of its columns; its columns are the properties of T.
 	/// </summary>
-	public class SortableBindingList<T> : BindingList<T>
+	public class SortableBindingList<T> : BindingList<T>, ITypedList
 	{
 		private bool _isSorted;
 		private ListSortDirection _sortDirection;
@@ -40,6 +40,16 @@ namespace DesignPatternsWizard
 		{
 			_isSorted = false;
 			_sortProperty = null;
+		}
+
+		public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+		{
+			return TypeDescriptor.GetProperties(typeof(T));
+		}
+
+		public string GetListName(PropertyDescriptor[] listAccessors)
+		{
+			return typeof(T).Name;
 		}
 	}
 }
