@@ -149,7 +149,6 @@ namespace DevEnv
 		{
 			_documentPath = path;
 			_editor.Text = File.ReadAllText(path);
-			_status.Text = "Opened " + path;
 			return EditorWindow;
 		}
 
