@@ -54,10 +54,12 @@ namespace DesignPatterns.Tests
 		{
 			Host.Run(() =>
 			{
+				string logFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DesignPatternsRun_16.0.log");
+				long logged = File.Exists(logFile) ? new FileInfo(logFile).Length : 0;
 				var vs = Devenv(Host.MakeProject("Sample.csproj", CSharpProject));
 
 				Assert.Equal("DesignPatterns.DesignPatternsPackage", vs.Package.GetType().FullName);
-				string log = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DesignPatternsRun_16.0.log"));
+				string log = File.ReadAllText(logFile).Substring((int)logged);
 				Assert.Contains("VSPackage version 1.0.0.0 loaded", log);
 				Assert.Contains("In _solutionEvents_Opened", log);
 				var ids = vs.Menus.Values.SelectMany(m => m.Items.Cast<ToolStripItem>()).Select(i => (CommandID)i.Tag).ToArray();

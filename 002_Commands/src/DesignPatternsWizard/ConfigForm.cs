@@ -38,7 +38,7 @@ namespace DesignPatternsWizard
 		{
 			Text = "Design Patterns Configuration";
 			Width = 480;
-			Height = 360;
+			Height = 440;
 			StartPosition = FormStartPosition.CenterParent;
 
 			var buttonOk = new Button { Name = "_buttonOk", Text = "&OK", DialogResult = DialogResult.OK };
