@@ -61,7 +61,6 @@ namespace DevEnv
 		public Window ActiveWindow { get { return _shell.EditorWindow; } }
 		public ItemOperations ItemOperations { get { return Dispatch.As<ItemOperations>(this); } }
 		public Events Events { get { return Dispatch.As<Events>(_events); } }
-		public string Version { get { return "16.0"; } }
 
 		public void Quit()
 		{
@@ -88,16 +87,9 @@ namespace DevEnv
 
 		/// <summary>the project file stands for the solution</summary>
 		public string FullName { get { return IsOpen ? _dte.Project.FullName : string.Empty; } }
-		public string FileName { get { return FullName; } }
 		public bool IsOpen { get; set; }
 		public Projects Projects { get { return Dispatch.As<Projects>(this); } }
 		public int Count { get { return IsOpen ? 1 : 0; } }
-		public DTE DTE { get { return _dte.Application; } }
-
-		public IEnumerator GetEnumerator()
-		{
-			return (IsOpen ? new[] { _dte.Project.AsProject } : new Project[0]).GetEnumerator();
-		}
 	}
 
 	public class SelectedItemsModel
@@ -116,15 +108,9 @@ namespace DevEnv
 			return Convert.ToInt32(index) == 1 && _dte.Selection != null ? Dispatch.As<SelectedItem>(this) : null;
 		}
 
-		public IEnumerator GetEnumerator()
-		{
-			return (_dte.Selection == null ? new SelectedItem[0] : new[] { Dispatch.As<SelectedItem>(this) }).GetEnumerator();
-		}
-
 		#region SelectedItem
 		public Project Project { get { return _dte.Selection == _dte.Project ? _dte.Project.AsProject : null; } }
 		public ProjectItem ProjectItem { get { var item = _dte.Selection as ItemModel; return item == null ? null : item.AsProjectItem; } }
-		public string Name { get { return _dte.Selection == _dte.Project ? _dte.Project.Name : ((ItemModel)_dte.Selection).Name; } }
 		#endregion
 	}
 
@@ -175,7 +161,6 @@ namespace DevEnv
 		public string Kind { get; private set; }
 		public DTE DTE { get { return _dte.Application; } }
 		public ProjectItem ParentProjectItem { get { return null; } }
-		public object ConfigurationManager { get { return null; } }
 		public CodeModel CodeModel { get { return _language == null ? null : Dispatch.As<CodeModel>(new CodeModelModel(_language)); } }
 		public ProjectItems ProjectItems { get { return new ItemsModel(this, AsProject, ProjectDirectory).AsProjectItems; } }
 
@@ -187,9 +172,7 @@ namespace DevEnv
 				{
 					{ "RootNamespace", RootNamespace },
 					{ "ProjectDirectory", ProjectDirectory },
-					{ "keyword", Keyword },
-					{ "FullPath", ProjectDirectory },
-					{ "FileName", Path.GetFileName(FullName) }
+					{ "keyword", Keyword }
 				};
 				return Dispatch.As<Properties>(new PropertiesModel(props));
 			}
@@ -215,8 +198,6 @@ namespace DevEnv
 		{
 			_props = props;
 		}
-
-		public int Count { get { return _props.Count; } }
 
 		public Property Item(object index)
 		{
@@ -275,21 +256,10 @@ namespace DevEnv
 
 		#region ProjectItems
 		public object Parent { get; private set; }
-		public Project ContainingProject { get { return _project.AsProject; } }
-		public int Count { get { return Items.Count(); } }
-		public DTE DTE { get { return _project.DTE; } }
 
 		public IEnumerator GetEnumerator()
 		{
 			return Items.Select(i => i.AsProjectItem).ToArray().GetEnumerator();
-		}
-
-		public ProjectItem Item(object index)
-		{
-			ItemModel item = index is string ? Items.FirstOrDefault(i => string.Compare(i.Name, (string)index, true) == 0) : Items.ElementAtOrDefault(Convert.ToInt32(index) - 1);
-			if (item == null)
-				throw new ArgumentException("No project item " + index);
-			return item.AsProjectItem;
 		}
 
 		/// <summary>copies the file into the folder and adds it</summary>
@@ -353,8 +323,6 @@ namespace DevEnv
 		public ProjectItems Collection { get { return _collection.AsProjectItems; } }
 		public ProjectItems ProjectItems { get { return new ItemsModel(_project, AsProjectItem, IsFolder ? FullPath : null).AsProjectItems; } }
 		public Project SubProject { get { return null; } }
-		public DTE DTE { get { return _project.DTE; } }
-		public short FileCount { get { return 1; } }
 
 		public string get_FileNames(short index)
 		{
@@ -379,13 +347,6 @@ namespace DevEnv
 			if (get_IsOpen(null))
 				_project.Dte.Shell.CloseDocument();
 		}
-
-		public void Delete()
-		{
-			Remove();
-			File.Delete(FullPath);
-			_project.Dte.Shell.ProjectChanged();
-		}
 		#endregion
 	}
 
@@ -406,11 +367,8 @@ namespace DevEnv
 
 		#region Window
 		public IntPtr HWnd { get { return _control.Handle; } }
-		public string Caption { get { return DocumentPath == null ? _control.Text : Path.GetFileName(DocumentPath); } }
-		public string Kind { get { return DocumentPath == null ? "Tool" : "Document"; } }
 		public bool Visible { get { return _control.Visible; } set { _control.Visible = value; } }
 		public Project Project { get { return _dte.Project.AsProject; } }
-		public DTE DTE { get { return _dte.Application; } }
 		public Document Document { get { return DocumentPath == null ? null : Dispatch.As<Document>(this); } }
 
 		public void Activate()
@@ -426,8 +384,6 @@ namespace DevEnv
 		#endregion
 
 		#region Document
-		public string FullName { get { return DocumentPath; } }
-		public string Name { get { return Path.GetFileName(DocumentPath); } }
 		public Window ActiveWindow { get { return Dispatch.As<Window>(this); } }
 		#endregion
 	}
