@@ -48,7 +48,32 @@ namespace DesignPatterns.Tests
 				var args = singleton.Arguments.ToArray();
 				Assert.Equal("Singleton", args.OfType<TemplateArgument>().Single(a => a.ArgumentName == "ClassName").Value);
 				Assert.Equal("Acme.Sample", args.OfType<TemplateRuntimeArgument>().Single(a => a.ArgumentName == "RootNamespace").Value);
+
+				// the pattern keeps its arguments and files: a value set is read again, runtime arguments say so
+				args.OfType<TemplateArgument>().Single().Value = "AppLogger";
+				Assert.Equal("AppLogger", singleton.Arguments.OfType<TemplateArgument>().Single().Value);
+				Assert.Same(singleton.TemplateFiles.First(), singleton.TemplateFiles.First());
+				Assert.Equal(new[] { false, true }, singleton.Arguments.Select(a => a.IsRuntime).OrderBy(r => r));
 			}
+		}
+
+		private sealed class UnreadableRepository : Repository
+		{
+			public UnreadableRepository()
+			{
+				throw new IOException("The template library can't be read");
+			}
+		}
+
+		private sealed class UnreadableProvider : BaseLanguageProvider<UnreadableRepository, TemplatePattern>
+		{
+		}
+
+		[Fact]
+		public void ProviderWhoseRepositoryFailsIsNotCreated()
+		{
+			var error = Assert.ThrowsAny<Exception>(() => new UnreadableProvider());
+			Assert.Equal("The template library can't be read", (error.InnerException ?? error).Message);
 		}
 
 		[Fact]
@@ -135,6 +160,8 @@ namespace DesignPatterns.Tests
 			var context = google.CreateContext(null);
 			context.SelectedText = " C# a/b+c ";
 			Assert.Equal("http://www.google.com/search?q=C%23%20a%2Fb%2Bc", google.GetNavigationUrl(context));
+			context.SelectedText = "a && b?c=d";
+			Assert.Equal("http://www.google.com/search?q=a%20%26%26%20b%3Fc%3Dd", google.GetNavigationUrl(context));
 
 			Assert.Equal(WindowPopupEnum.CodeWindow | WindowPopupEnum.XAMLEditor | WindowPopupEnum.ErrorList | WindowPopupEnum.HTML, google.SearchLocations);
 			google.SearchLocations = WindowPopupEnum.ReferenceItem | (WindowPopupEnum)0x100;
@@ -161,6 +188,29 @@ namespace DesignPatterns.Tests
 			Assert.False(Utils.NewOnlineVersionExists(out url, out version));
 			Assert.Equal(0f, version);
 			Assert.Null(url);
+
+			// with 1.1 installed, the version written as 1.1 is not newer, 1.2 is
+			Installed(new Version(1, 1), () =>
+			{
+				Assert.False(Utils.IsNewerThanCurrent(1.1f));
+				Assert.True(Utils.IsNewerThanCurrent(1.2f));
+			});
+		}
+
+		/// <summary>runs the body as if the package's installed version were the one given</summary>
+		internal static void Installed(Version version, Action body)
+		{
+			var property = typeof(MEFController).GetProperty("DPEntryAssembly");
+			var entry = MEFController.Instance.DPEntryAssembly;
+			property.SetValue(MEFController.Instance, AppDomain.CurrentDomain.DefineDynamicAssembly(new System.Reflection.AssemblyName("DesignPatterns") { Version = version }, System.Reflection.Emit.AssemblyBuilderAccess.Run));
+			try
+			{
+				body();
+			}
+			finally
+			{
+				property.SetValue(MEFController.Instance, entry);
+			}
 		}
 
 		[Fact]

@@ -108,6 +108,18 @@ namespace DesignPatterns.Tests
 				Assert.StartsWith("Observer\n\nIntent\nDefine a one-to-many dependency", wizard.RTBDescription.Text);
 				Assert.EndsWith("Observer.png", (string)wizard.Diagram.Tag);
 				Assert.Equal("OnlineResources:https://en.wikipedia.org/wiki/Observer_pattern", wizard.OnlineResources.Text);
+
+				// a local html description with no diagram: the description shows, the diagram clears
+				var observer = (ITemplatePattern)Grid(wizard).CurrentRow.DataBoundItem;
+				observer.Description = Path.Combine(Path.GetTempPath(), "Observer.htm");
+				File.WriteAllText(observer.Description, "<html><body><p>Notify the dependents</p><img alt=\"Diagram\" src=\"Observer.png\" border=\"0\" /></body></html>");
+				observer.Picture = null;
+				var repository = observer.GetAsService<IRepository>();
+				Environment.SetEnvironmentVariable("programfiles", @"C:\Program Files"); // as Windows sets it (Windows reads it in any case)
+				repository.UpdateDescription(observer, wizard);
+				Assert.Equal(observer.Description, wizard.WBDescription.Tag);
+				repository.UpdatePicture(observer, wizard);
+				Assert.Null(wizard.Diagram.Image);
 			});
 		}
 
@@ -307,6 +319,10 @@ namespace DesignPatterns.Tests
 				Assert.Equal("Version 1.1 is available online.\r\nWould you like to download it?", offer());
 				Assert.Equal(DateTime.Today, Utils.LastOnlineCheck);
 			});
+
+			// the version last seen online, the same as the installed 1.1, is not announced
+			Utils.LastOnlineVer = "1.1";
+			CommonTests.Installed(new Version(1, 1), () => Host.Run(() => Assert.False(Host.Field<NotifyIcon>(ShowWizard(), "_notifyIcon").Visible)));
 		}
 	}
 }

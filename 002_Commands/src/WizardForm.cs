@@ -285,7 +285,7 @@ namespace DesignPatternsWizard
 
 				// check if it's different than the installed version
 				var name = MEFController.Instance.DPEntryAssembly.GetName();
-				var iVersion = Convert.ToInt32(version * 100);
+				var iVersion = (int)version * 100 + int.Parse(Utils.LastOnlineVer.Split('.').Skip(1).FirstOrDefault() ?? "0");
 				var currVersion = name.Version.Major * 100 + name.Version.Minor;
 				if (iVersion > currVersion)
 				{

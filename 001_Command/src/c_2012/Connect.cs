@@ -522,7 +522,7 @@ namespace DesignPatterns
 								filesAdded.Add(itemF.itemName);
 							}
 						}
-						else
+						else if (pi != null)
 						{
 							filesAdded.Add(pi.Name);
 						}

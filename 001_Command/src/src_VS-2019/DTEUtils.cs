@@ -629,7 +629,7 @@ namespace DesignPattterns
                 }
                 else
                 {
-                    return applicationObject.Solution.Projects.OfType<EnvDTEProject>().Select(p => p.FindProjectItemByName(fileName)).First(pi => pi != null);
+                    return applicationObject.Solution.Projects.OfType<EnvDTEProject>().Select(p => p.FindProjectItemByName(fileName)).FirstOrDefault(pi => pi != null);
                 }
             }
             catch (Exception ex)

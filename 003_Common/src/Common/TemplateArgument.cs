@@ -43,6 +43,7 @@ public class TemplateRuntimeArgument : ITemplateArgument, IServiceProvider
         public TemplateRuntimeArgument(ITemplatePattern parentTemplate, XElement xmlArgument)
         {
             _parentTemplate = parentTemplate;
+            IsRuntime = true;
             _projectInfo = Utils.GetAsService<IProjectInfo>(_parentTemplate);
             if (xmlArgument == null || xmlArgument.Name != "TemplateArgument") return;
             if (xmlArgument.Attribute("ArgumentName") != null) ArgumentName = xmlArgument.Attribute("ArgumentName").Value;

@@ -164,7 +164,8 @@ namespace Common
         public static bool IsNewerThanCurrent(float version)
         {
             Version current = MEFController.Instance.DPEntryAssembly.GetName().Version;
-            return Convert.ToInt32(version * 100) > current.Major * 100 + current.Minor;
+            string[] online = version.ToString(CultureInfo.InvariantCulture).Split('.');
+            return int.Parse(online[0]) * 100 + (online.Length > 1 ? int.Parse(online[1]) : 0) > current.Major * 100 + current.Minor;
         }
         #endregion
 

@@ -220,7 +220,7 @@ namespace Common
                 var x = GetDefaultFileTemplate();
                 f.Add(x);
             }
-            TemplateFiles = f.Elements("FileTemplate").Select(e => new TemplateFile(this, e));
+            TemplateFiles = f.Elements("FileTemplate").Select(e => new TemplateFile(this, e)).ToArray();
 
             //TemplateArguments
             XElement templateArgument = templateElem.Element("TemplateArguments");
@@ -240,7 +240,7 @@ namespace Common
             Arguments = templateArgument.Elements("TemplateArgument").Select
                 (e => (e.Attribute("IsRuntime") == null || e.Attribute("IsRuntime").Value.ToUpperInvariant() == @"FALSE")
                                 ? new TemplateArgument(this, e) as ITemplateArgument
-                                : new TemplateRuntimeArgument(this, e) as ITemplateArgument);
+                                : new TemplateRuntimeArgument(this, e) as ITemplateArgument).ToArray();
         }
 
         private XElement GetDefaultFileTemplate()

@@ -43,8 +43,11 @@ namespace Common
                 _repository = new R();
                 _repository.Init(this as ILanguageProvider);
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Logging.Instance.Log(1, "Exception thrown while creating the repository of {0}: {1}", GetType().Name, ex.Message);
+                throw;
+            }
         }
         #endregion Variables and Constructor
 

@@ -383,13 +383,15 @@ namespace Common
          string tag = iww.Diagram.Tag as string;
          if (pn != tag)
          {//don't reload if same picture
-            using (Stream ist = this[pn])
+            using (Stream ist = pn == null ? null : this[pn])
             {
                if (ist != null)
                {
                   iww.LoadImageFromStream(ist);
                   ist.Close();
                }
+               else
+                  iww.Diagram.Image = null;
             }
             iww.Diagram.Tag = pn;
          }
@@ -463,8 +465,11 @@ namespace Common
             content = content.Replace("<!--myInjectedScript-->", this.GetNewScript(repPath));
 
             string pn = Path.Combine(repPath, itp.PatternName);
-            pn = Path.Combine(pn, itp.Picture);
-            content = _regex4Picture.Replace(content, "<img alt=\"Diagram\" src=\"" + pn + "\" border=\"0\"/>");
+            if (itp.Picture != null)
+            {
+               pn = Path.Combine(pn, itp.Picture);
+               content = _regex4Picture.Replace(content, "<img alt=\"Diagram\" src=\"" + pn + "\" border=\"0\"/>");
+            }
 
             iww.WBDescription.DocumentText = content;
          }

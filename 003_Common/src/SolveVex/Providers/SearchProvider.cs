@@ -51,7 +51,7 @@ namespace Common
 
       public string GetNavigationUrl(Context context)
       {
-         return Metadata.URL + Uri.EscapeUriString(context.SearchPhrase).Replace("#", "%23").Replace("/", "%2F").Replace("+", "%2B");        // %2B  +plus;
+         return Metadata.URL + Uri.EscapeDataString(context.SearchPhrase).Replace("#", "%23").Replace("/", "%2F").Replace("+", "%2B");        // %2B  +plus;
       }
 
       internal SearchProvider()
