@@ -190,27 +190,11 @@ namespace DesignPatterns.Tests
 			Assert.Null(url);
 
 			// with 1.1 installed, the version written as 1.1 is not newer, 1.2 is
-			Installed(new Version(1, 1), () =>
+			Host.Installed(new Version(1, 1), () =>
 			{
 				Assert.False(Utils.IsNewerThanCurrent(1.1f));
 				Assert.True(Utils.IsNewerThanCurrent(1.2f));
 			});
-		}
-
-		/// <summary>runs the body as if the package's installed version were the one given</summary>
-		internal static void Installed(Version version, Action body)
-		{
-			var property = typeof(MEFController).GetProperty("DPEntryAssembly");
-			var entry = MEFController.Instance.DPEntryAssembly;
-			property.SetValue(MEFController.Instance, AppDomain.CurrentDomain.DefineDynamicAssembly(new System.Reflection.AssemblyName("DesignPatterns") { Version = version }, System.Reflection.Emit.AssemblyBuilderAccess.Run));
-			try
-			{
-				body();
-			}
-			finally
-			{
-				property.SetValue(MEFController.Instance, entry);
-			}
 		}
 
 		[Fact]

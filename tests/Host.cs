@@ -161,6 +161,22 @@ namespace DesignPatterns.Tests
 				key.SetValue("UpdateUrl", new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "update-server", "latest.xml")).AbsoluteUri);
 		}
 
+		/// <summary>runs the body as if the package's installed version were the one given</summary>
+		internal static void Installed(Version version, Action body)
+		{
+			var property = typeof(Common.MEFController).GetProperty("DPEntryAssembly");
+			var entry = Common.MEFController.Instance.DPEntryAssembly;
+			property.SetValue(Common.MEFController.Instance, AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("DesignPatterns") { Version = version }, System.Reflection.Emit.AssemblyBuilderAccess.Run));
+			try
+			{
+				body();
+			}
+			finally
+			{
+				property.SetValue(Common.MEFController.Instance, entry);
+			}
+		}
+
 		/// <summary>a project folder with the project file and a source file</summary>
 		public static string MakeProject(string fileName, string content)
 		{

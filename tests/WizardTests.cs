@@ -115,8 +115,9 @@ namespace DesignPatterns.Tests
 				File.WriteAllText(observer.Description, "<html><body><p>Notify the dependents</p><img alt=\"Diagram\" src=\"Observer.png\" border=\"0\" /></body></html>");
 				observer.Picture = null;
 				var repository = observer.GetAsService<IRepository>();
-				Environment.SetEnvironmentVariable("programfiles", @"C:\Program Files"); // as Windows sets it (Windows reads it in any case)
+				Environment.SetEnvironmentVariable("programfiles", @"C:\Program Files"); // as Windows sets it, whose names have no case
 				repository.UpdateDescription(observer, wizard);
+				Environment.SetEnvironmentVariable("programfiles", null);
 				Assert.Equal(observer.Description, wizard.WBDescription.Tag);
 				repository.UpdatePicture(observer, wizard);
 				Assert.Null(wizard.Diagram.Image);
@@ -322,7 +323,7 @@ namespace DesignPatterns.Tests
 
 			// the version last seen online, the same as the installed 1.1, is not announced
 			Utils.LastOnlineVer = "1.1";
-			CommonTests.Installed(new Version(1, 1), () => Host.Run(() => Assert.False(Host.Field<NotifyIcon>(ShowWizard(), "_notifyIcon").Visible)));
+			Host.Installed(new Version(1, 1), () => Host.Run(() => Assert.False(Host.Field<NotifyIcon>(ShowWizard(), "_notifyIcon").Visible)));
 		}
 	}
 }
