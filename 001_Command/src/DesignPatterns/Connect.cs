@@ -7,7 +7,6 @@ using Microsoft.VisualStudio.CommandBars;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Common;
-using DesignPattterns;
 using DesignPatternsWizard;
 using System.Diagnostics;
 using System.IO;

@@ -20,7 +20,7 @@ using Microsoft.VisualStudio.CommandBars;
 using Microsoft.VisualStudio.Shell.Interop;
 using EnvDTEProject = EnvDTE.Project;
 
-namespace DesignPattterns
+namespace DesignPatterns
 {
     /// <summary>
     /// a little class that contains shortcuts to the carinal features required to drive visual studio

@@ -18,7 +18,6 @@ using EnvDTE80;
 using Microsoft.VisualStudio.CommandBars;
 using Common;
 using DesignPatternsWizard;
-using DesignPattterns;
 using System.Security.Principal;
 using System.Diagnostics.CodeAnalysis;
 using Process = System.Diagnostics.Process;
@@ -726,7 +725,7 @@ namespace DesignPatterns
 
             try
             {
-                if (DesignPattterns.DTEUtils.GetActiveSolutionProject(Dte) == null)
+                if (DTEUtils.GetActiveSolutionProject(Dte) == null)
                     return;
 
                 using (var regAppKey = Registry.CurrentUser.OpenSubKey(Common.Utils.AppHive, RegistryKeyPermissionCheck.Default))

@@ -1,5 +1,4 @@
 using Common;
-using DesignPattterns;
 using EnvDTE;
 using System;
 
