@@ -215,10 +215,10 @@ namespace DesignPatterns
             if (window.Caption.Contains("Solution Explorer"))
             {
                 context = WindowPopupEnum.ReferenceItem;
-                var capt = window.Object as UIHierarchy;
-                if (capt != null)
+                var hierarchy = window.Object as UIHierarchy;
+                if (hierarchy != null)
                 {
-                    var enumerator = (capt.SelectedItems as Array).GetEnumerator();
+                    var enumerator = (hierarchy.SelectedItems as Array).GetEnumerator();
                     if (enumerator.MoveNext())
                     {
                         var e = enumerator.Current as UIHierarchyItem;
@@ -328,10 +328,10 @@ namespace DesignPatterns
             {
                 context.Suffix = "assembly";
 
-                var capt = window.Object as UIHierarchy;
-                if (capt != null)
+                var hierarchy = window.Object as UIHierarchy;
+                if (hierarchy != null)
                 {
-                    var enumerator = (capt.SelectedItems as Array).GetEnumerator();
+                    var enumerator = (hierarchy.SelectedItems as Array).GetEnumerator();
                     if (enumerator.MoveNext())
                     {
                         var e = enumerator.Current as UIHierarchyItem;
@@ -351,10 +351,10 @@ namespace DesignPatterns
                 var extension = Path.GetExtension(window.Caption).ToLower();
 
                 // get all container extensions that support any featured code language
-                var methodMd = MEFController.Instance.LoadedLangProvidersMetada.FirstOrDefault((md) => md.Extensions.Contains(extension));
-                if (methodMd != null)
+                var providerMd = MEFController.Instance.LoadedLangProvidersMetada.FirstOrDefault((md) => md.Extensions.Contains(extension));
+                if (providerMd != null)
                 {
-                    var supportedLangs = Utils.GetSpecificAllFlags<CodeLangEnum>(methodMd.SupportedLangs);
+                    var supportedLangs = Utils.GetSpecificAllFlags<CodeLangEnum>(providerMd.SupportedLangs);
 
                     if (supportedLangs.Any())
                     {

@@ -753,7 +753,7 @@ namespace DesignPatterns
 
         #endregion
 
-        private void ah(CommandBarButton ctrl, ref bool c)
+        private void searchProvidersConfigButton_Click(CommandBarButton ctrl, ref bool cancelDefault)
         {
             using (var configForm = new ConfigForm(3))
             {

@@ -64,11 +64,11 @@ namespace DesignPatternsWizard
 
 			if (crtPattern.TemplateFiles.Any(t => t.FileTemplateContent == null))
 			{
-				var fsttFilesTemp = crtPattern.TemplateFiles.FirstOrDefault(t => t.FileTemplateContent == null);
-				if (fsttFilesTemp == null)
+				var missingFile = crtPattern.TemplateFiles.FirstOrDefault(t => t.FileTemplateContent == null);
+				if (missingFile == null)
 					ev.ErrorMsg = "Some File templates are missing";
 				else
-					ev.ErrorMsg = string.Format("'{0}' template file is missing", fsttFilesTemp.FileTemplate);
+					ev.ErrorMsg = string.Format("'{0}' template file is missing", missingFile.FileTemplate);
 				ev.Result = ResultEnum.MissingFileTemplate;
 				return ev;
 			}

@@ -750,13 +750,13 @@ namespace DesignPatternsWizard
 					break;
 				case Msg.WM_NCDESTROY:
 					break;
-				case Msg.WM_SYSCOMMAND:// the msg received when you click X(to close the Form) button - TemplateID = 61536
+				case Msg.WM_SYSCOMMAND:// the msg received when you click X(to close the Form) button - SC_CLOSE = 61536
 					if(m.HWnd == Handle && (int)m.WParam == 61536)
 						_bUserCancelling = true;
 					break;
 				case Msg.WM_COMMAND:
-					var tplId = NativeMethods.GetDlgCtrlID(m.LParam);
-					switch (tplId)
+					var ctrlId = NativeMethods.GetDlgCtrlID(m.LParam);
+					switch (ctrlId)
 					{
 						case 0:
 							// Escape Down handled by ignoring.

@@ -311,11 +311,11 @@ namespace Common
                     {
                         return null;
                     }
-                    string fParam1 = Path.GetTempFileName();
-                    File.AppendAllText(fParam1,
+                    string tempFile = Path.GetTempFileName();
+                    File.AppendAllText(tempFile,
                         Logo + Environment.NewLine + GetPatternInfo(t, ipt) + Utils.ExecuteArgSubstitution(t, ipt.Arguments),
                         Encoding.UTF8);
-                    return new FileData { fileNameCopy = fParam1, itemName = t.FileItemName };
+                    return new FileData { fileNameCopy = tempFile, itemName = t.FileItemName };
                 });
         }
         protected virtual string LineComment { get { return @"//"; } }

@@ -39,7 +39,7 @@ namespace Common
 
         string PatternsVersion{get;}
 
-        bool RegisterLP(bool bLoad, IDictionary savedState, string msiDirPath, IWin32Window iParentWnd);
+        bool RegisterLP(bool bInUse, IDictionary savedState, string msiDirPath, IWin32Window iParentWnd);
 
         bool UnregisterLP(IDictionary savedState);
         void AboutLP(IWizardWindow iww);
@@ -114,7 +114,7 @@ namespace Common
 
     public interface IRepository : IDisposable
     {
-        void Init(ILanguageProvider ilpmd);
+        void Init(ILanguageProvider ilp);
 
         string GetCodeFilePath(ITemplateFile itf);
 

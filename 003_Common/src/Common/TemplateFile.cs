@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Common
 {
     /// <summary>
-    /// Representing one file defiition in the OML .
+    /// Representing one file definition in the XML.
     /// This is part of a single expansion pattern
     /// </summary>
 public class TemplateFile : ITemplateFile, IServiceProvider {
