@@ -429,7 +429,7 @@ namespace DesignPatterns
             // getting from tool bar..let VS do the work
             if (stdToolBar != null)
             {
-                Logging.Instance.Log(3, "Making new command and standard tool bar");
+                Logging.Instance.Log((int)LogOption.INFORM, "Making new command and standard tool bar");
                 var newcmd = (CommandBarControl)command.AddControl(stdToolBar, pos);
 
                 newcmd.TooltipText = toolTip;
@@ -456,7 +456,7 @@ namespace DesignPatterns
 
                     foreach (ProjectItem pi in project.ProjectItems)
                     {
-                        Logging.Instance.Log(3, "ProjectItem = " + pi.Name);
+                        Logging.Instance.Log((int)LogOption.INFORM, "ProjectItem = " + pi.Name);
 
                         if (pi.Name.Substring(pi.Name.Length - 3, 3) == ".cs")
                         {
@@ -474,7 +474,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, ex.Message);
             }
         }
 
@@ -519,7 +519,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, "Exception thrown in GetSelectedProject: {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, "Exception thrown in GetSelectedProject: {0}", ex.Message);
             }
             // ReSharper restore HeuristicUnreachableCode
             // ReSharper restore ConditionIsAlwaysTrueOrFalse
@@ -591,7 +591,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, "Exception in GetProjectbyInfo: {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, "Exception in GetProjectbyInfo: {0}", ex.Message);
             }
 
             return null;
@@ -673,7 +673,7 @@ namespace DesignPatterns
 
             // in this case content ..the entire file content must be set
             point.Insert(content);
-            Logging.Instance.Log(3, "saving file {0}", doc.FullName);
+            Logging.Instance.Log((int)LogOption.INFORM, "saving file {0}", doc.FullName);
             doc.Save(doc.FullName);
         }
 
@@ -843,7 +843,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, "Exceptiojn in  GetProjectTypeGuids: {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, "Exceptiojn in  GetProjectTypeGuids: {0}", ex.Message);
             }
 
             return CodeLangEnum.None;
@@ -903,7 +903,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, "Unable to get ProjectKeyword because {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, "Unable to get ProjectKeyword because {0}", ex.Message);
 
                 return null;
             }
@@ -931,7 +931,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(3, "Unable to get ManagedCProj because {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.INFORM, "Unable to get ManagedCProj because {0}", ex.Message);
 
                 return false;
             }
@@ -991,7 +991,7 @@ namespace DesignPatterns
             else
             {
                 mesg += Environment.NewLine + "Parent Project Item: None";
-                Logging.Instance.Log(2, "In DTEUtils.FindProjecItemByName " + mesg);
+                Logging.Instance.Log((int)LogOption.WARNING, "In DTEUtils.FindProjecItemByName " + mesg);
             }
             return FindProjectItemByName(objProject.ProjectItems, fileName);
         }
@@ -1134,7 +1134,7 @@ namespace DesignPatterns
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "Can't guess project/file VSWndType, exception{0}", ex);
+                Logging.Instance.Log((int)LogOption.ERROR, "Can't guess project/file VSWndType, exception{0}", ex);
                 lang = CodeLangEnum.None;
             }
             return lang;

@@ -76,7 +76,7 @@ namespace DesignPatterns
         {
             string logname = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), _addInName + "Run_" + Common.Utils.VSVersion + ".log");
 
-            Common.Logging.Instance.Init(3, 1048576L, logname);
+            Common.Logging.Instance.Init((int)LogOption.INFORM, 1048576L, logname);
             Common.Logging.Instance.Log((int)LogOption.INFORM,
                               "VSPackage version {0} loaded at {1}, Win ver = {2}, Crt dir: '{3}', CLR version ={4}, Is64BitProcess = {5}, Process ID = {6}",
                               Assembly.GetExecutingAssembly().GetName().Version.ToString(),

@@ -203,7 +203,7 @@ namespace DesignPatternsWizard
 								}
 								catch (Exception ex)
 								{
-									Logging.Instance.Log(1, "Initialization Error in VSDesignPackage before registering the providers" + ex.Message);
+									Logging.Instance.Log((int)LogOption.ERROR, "Initialization Error in VSDesignPackage before registering the providers" + ex.Message);
 								}
 								// test first launch if and only if dprwiz is in VS\Extensions !
 								var loc = this.GetType().Assembly.Location.ToUpper();
@@ -335,7 +335,7 @@ namespace DesignPatternsWizard
 				}
 				catch (Exception ex)
 				{
-					Logging.Instance.Log(1, "Exception thrown by ILanguageProvider.LoadTemplates :{0}", ex.Message);
+					Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown by ILanguageProvider.LoadTemplates :{0}", ex.Message);
 				}
 			}
 			RemoveDuplicateTemplates(lst);
@@ -761,10 +761,10 @@ namespace DesignPatternsWizard
 						case 0:
 							// Escape Down handled by ignoring.
 							break;
-						case 1:
+						case (int)ControlsId.ButtonOk:
 							//Enter Down handled.
 							break;
-						case 2:// Cancel button Handled
+						case (int)ControlsId.ButtonCancel:// Cancel button Handled
 							break;
 						default:
 							break;
@@ -1039,7 +1039,7 @@ namespace DesignPatternsWizard
 			}
 			catch (Exception ex)
 			{
-				Logging.Instance.Log(1, "Exception thrown in _buttonConfig_Click: {0}", ex.Message);
+				Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in _buttonConfig_Click: {0}", ex.Message);
 			}
 		}
 		#endregion

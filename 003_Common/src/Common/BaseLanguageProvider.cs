@@ -45,7 +45,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "Exception thrown while creating the repository of {0}: {1}", GetType().Name, ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown while creating the repository of {0}: {1}", GetType().Name, ex.Message);
                 throw;
             }
         }
@@ -123,23 +123,23 @@ namespace Common
                 string dataPath = savedState["AddinPath"] as string;
                 if (!string.IsNullOrEmpty(dataPath) && File.Exists(dataPath))
                 {
-                    Logging.Instance.Log(3, "Uninstall: deleting '{0}'", dataPath);
+                    Logging.Instance.Log((int)LogOption.INFORM, "Uninstall: deleting '{0}'", dataPath);
                     File.Delete(dataPath);
                 }
                 else
                 {
-                    Logging.Instance.Log(2, "Uninstall: AddinPath stored null");
+                    Logging.Instance.Log((int)LogOption.WARNING, "Uninstall: AddinPath stored null");
                 }
 
                 dataPath = savedState["TemplateLibZip"] as string;
                 if (!string.IsNullOrEmpty(dataPath) && File.Exists(dataPath))
                 {
-                    Logging.Instance.Log(3, "Uninstall: deleting file '{0}'", dataPath);
+                    Logging.Instance.Log((int)LogOption.INFORM, "Uninstall: deleting file '{0}'", dataPath);
                     File.Delete(dataPath);
                 }
                 else
                 {
-                    Logging.Instance.Log(2, "Uninstall: TemplateLibzip stored null");
+                    Logging.Instance.Log((int)LogOption.WARNING, "Uninstall: TemplateLibzip stored null");
                 }
 
                 if (Utils.GetAsService<ILanguageProviderMetaData>(this).SavedAs == StorageType.FileSystem)
@@ -147,12 +147,12 @@ namespace Common
                     dataPath = savedState["TemplateLibPath"] as string;
                     if (!string.IsNullOrEmpty(dataPath) && Directory.Exists(dataPath))
                     {
-                        Logging.Instance.Log(3, "UnregisterLP: deleting folder '{0}'", dataPath);
+                        Logging.Instance.Log((int)LogOption.INFORM, "UnregisterLP: deleting folder '{0}'", dataPath);
                         (new DirectoryInfo(dataPath)).Delete(true);
                     }
                     else
                     {
-                        Logging.Instance.Log(2, "UnregisterLP: TemplateLibPath stored '{0}' or the folder does not exist", dataPath);
+                        Logging.Instance.Log((int)LogOption.WARNING, "UnregisterLP: TemplateLibPath stored '{0}' or the folder does not exist", dataPath);
                     }
                 }
 
@@ -161,7 +161,7 @@ namespace Common
             catch (Exception ex)
             {
                 ret = false;
-                Logging.Instance.Log(1, "Exception thrown in UnregisterLP " + ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in UnregisterLP " + ex.Message);
             }
             return ret;
         }
@@ -196,7 +196,7 @@ namespace Common
                             return true;
                         }
 
-                        Logging.Instance.Log(3, "msiDirPath = {0}", msiDirPath);
+                        Logging.Instance.Log((int)LogOption.INFORM, "msiDirPath = {0}", msiDirPath);
                         if (msiDirPath.EndsWith("\\\\"))
                         {
                             msiDirPath = msiDirPath.Remove(msiDirPath.Length - 1);
@@ -212,12 +212,12 @@ namespace Common
                         if (zipFile == null)
                         {
                             Utils.ShowModalDlg("No TemplateLibrary.zip in the folder\r\n" + msiParent.FullName, "Can't find TemplateLibrary.zip", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                            Logging.Instance.Log(1, "No TemplateLibrary.zip in the folder\r\n" + msiParent.FullName);
+                            Logging.Instance.Log((int)LogOption.ERROR, "No TemplateLibrary.zip in the folder\r\n" + msiParent.FullName);
                             throw new Exception("No TemplateLibrary.zip in " + msiParent.FullName);
                         }
 
                         string dst = Path.Combine(dpPath, "TemplateLibrary.zip");
-                        Logging.Instance.Log(3, "Copying '{0}' in '{1}'", zipFile.FullName, dst);
+                        Logging.Instance.Log((int)LogOption.INFORM, "Copying '{0}' in '{1}'", zipFile.FullName, dst);
                         File.Copy(zipFile.FullName, dst, true);
 
                         if (savedState["TemplateLibZip"] == null)
@@ -244,25 +244,25 @@ namespace Common
                                 di.Delete(true);
                             }
 
-                            Logging.Instance.Log(3, "RegisterLP: unzipping {0} in {1}", dst, dpPath);
+                            Logging.Instance.Log((int)LogOption.INFORM, "RegisterLP: unzipping {0} in {1}", dst, dpPath);
                         }
                     }
                     catch (Exception ex)
                     {
-                        Logging.Instance.Log(1, "Install: exception thrown wile unziping and TemplateLibPath registry set: {0}", ex.Message);
+                        Logging.Instance.Log((int)LogOption.ERROR, "Install: exception thrown wile unziping and TemplateLibPath registry set: {0}", ex.Message);
                         throw new Exception("Can't set TemplateLibPath", ex);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logging.Instance.Log(1, "Exception thrown in RegisterLP: {0} ", ex.Message);
+                    Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in RegisterLP: {0} ", ex.Message);
                     bRet = false;
                 }
                 return bRet;
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "Exception thrown in RegisterLP: {0} ", ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in RegisterLP: {0} ", ex.Message);
             }
             return true;
         }
@@ -279,14 +279,14 @@ namespace Common
                     provReg = rk.CreateSubKey(vsNode, RegistryKeyPermissionCheck.ReadWriteSubTree);
                     // save inUse as an int32
                     provReg.SetValue("InUse", 1, RegistryValueKind.DWord);
-                    Logging.Instance.Log(3, "set registry registry plug in for {0} ", vsNode);
+                    Logging.Instance.Log((int)LogOption.INFORM, "set registry registry plug in for {0} ", vsNode);
                     bRet = true;
                 }
                 else
                 {
                     // set inUse as an int32
                     provReg.SetValue("InUse", bInUse ? 1 : 0, RegistryValueKind.DWord);
-                    Logging.Instance.Log(3, "registry key {0} exists", vsNode);
+                    Logging.Instance.Log((int)LogOption.INFORM, "registry key {0} exists", vsNode);
                 }
                 // rewrite the location, it should be unchanged of course
                 provReg.SetValue("Location", GetType().Assembly.Location, RegistryValueKind.String);
@@ -411,7 +411,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "BaseLanguageProvider.CanLoadLang exception: " + ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "BaseLanguageProvider.CanLoadLang exception: " + ex.Message);
                 return false;
             }
         }

@@ -18,13 +18,13 @@ namespace Common
             RegistryKey key = Registry.CurrentUser.OpenSubKey(Utils.AppHive);
             if (key != null)
             {
-                _loglvl = (int)key.GetValue("LoggingLevel", 3);
+                _loglvl = (int)key.GetValue("LoggingLevel", (int)LogOption.INFORM);
                 _fileMaxSize = (int)key.GetValue("LogFileSize", (0x100000));
                 key.Close();
             }
             else
             {
-                _loglvl = 3;
+                _loglvl = (int)LogOption.INFORM;
                 _fileMaxSize = 1048576L;
             }
         }

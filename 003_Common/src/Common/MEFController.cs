@@ -80,7 +80,7 @@ namespace Common
                 }
                 catch (Exception ex)
                 {
-                    Logging.Instance.Log(1, "Exception thrown in MEFController.this[CodeLangEnum lang] : {0}", ex.Message);
+                    Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in MEFController.this[CodeLangEnum lang] : {0}", ex.Message);
                     return null;
                 }
 
@@ -98,7 +98,7 @@ namespace Common
                 }
                 catch (Exception ex)
                 {
-                    Logging.Instance.Log(1, "Exeption thrown in MEFController.this[string searchProvider] : {0}", ex.Message);
+                    Logging.Instance.Log((int)LogOption.ERROR, "Exeption thrown in MEFController.this[string searchProvider] : {0}", ex.Message);
                     return null;
                 }
             }
@@ -113,7 +113,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "Exeption thrown in MEFController.GetProviderSearchMetadata(string searchProvider) : {0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "Exeption thrown in MEFController.GetProviderSearchMetadata(string searchProvider) : {0}", ex.Message);
                 return null;
             }
         }
@@ -128,7 +128,7 @@ namespace Common
                 }
                 catch (Exception ex)
                 {
-                    Logging.Instance.Log(1, "Exeption thrown in MEFController.GetSearchProvider : {0}", ex.Message);
+                    Logging.Instance.Log((int)LogOption.ERROR, "Exeption thrown in MEFController.GetSearchProvider : {0}", ex.Message);
                     return null;
                 }
             }
@@ -209,7 +209,7 @@ namespace Common
                     foreach (string missing in registeredNames.Except(loadedNames, StringComparer.InvariantCultureIgnoreCase))
                     {
                         Utils.ShowMessageBox(ParentWnd, "The registered provider '" + missing + "' has not loaded.", "MEFController");
-                        Logging.Instance.Log(2, "The registered provider '" + missing + "' has not loaded.");
+                        Logging.Instance.Log((int)LogOption.WARNING, "The registered provider '" + missing + "' has not loaded.");
                     }
                     bool hasDuplicates = Instance.LoadedLangProviders
                         .ToLookup(p => p.Metadata.ProviderName, StringComparer.InvariantCultureIgnoreCase)
@@ -243,11 +243,11 @@ namespace Common
             }
             catch (System.Reflection.ReflectionTypeLoadException rex)
             {
-                Logging.Instance.Log(1, "ReflectionTypeLoadException thrown in  InitMEF:{0}", rex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "ReflectionTypeLoadException thrown in  InitMEF:{0}", rex.Message);
             }
             catch (Exception ex)
             {
-                Logging.Instance.Log(1, "Exception thrown in  InitMEF:{0}", ex.Message);
+                Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in  InitMEF:{0}", ex.Message);
             }
         }
         
@@ -261,7 +261,7 @@ namespace Common
                 cnt += (from p in cat.Parts select p).Count();
                 catalog.Catalogs.Remove(cat);
             }
-            Logging.Instance.Log(3, "Before purge part no = {0}, catalog count = {1}", cnt, catcnt);
+            Logging.Instance.Log((int)LogOption.INFORM, "Before purge part no = {0}, catalog count = {1}", cnt, catcnt);
             AttributedModelServices.ComposeParts(_container, this);
             LoadCatalog(catalog);
             AttributedModelServices.ComposeParts(_container, this);
@@ -272,7 +272,7 @@ namespace Common
                 cnt += (from p in cat.Parts select p).Count();
             }
             AttributedModelServices.ComposeParts(_container, this);
-            Logging.Instance.Log(3, "After purge part no = {0}, catalog count = {1}", cnt, catcnt);
+            Logging.Instance.Log((int)LogOption.INFORM, "After purge part no = {0}, catalog count = {1}", cnt, catcnt);
         }
 
         internal class FileComparer : IEqualityComparer<string>
@@ -316,12 +316,12 @@ namespace Common
                                   ir != null && !string.IsNullOrEmpty(ir.Location) select ir).Where(i => i != null).Select(r => r.Location).Distinct(pathComparer).Where(f => File.Exists(f)).ToArray();
             if (assemblies.Length == 0)
             {
-                Logging.Instance.Log(2, "No assemblies were registered as plugins");
+                Logging.Instance.Log((int)LogOption.WARNING, "No assemblies were registered as plugins");
                 catalog.Catalogs.Add(new DirectoryCatalog(Path.GetDirectoryName(DPAssembly.Location)));
             }
             else
             {
-                Logging.Instance.Log(3, assemblies.Length + "assemblies were registered as plugins");
+                Logging.Instance.Log((int)LogOption.INFORM, assemblies.Length + "assemblies were registered as plugins");
                 foreach (var asm in assemblies)
                 {
                     catalog.Catalogs.Add(new AssemblyCatalog(asm));
@@ -357,7 +357,7 @@ namespace Common
                             }
                             catch (Exception ex)
                             {
-                                Logging.Instance.Log(1, "Exception in MEFController InitMef:" + ex.Message);
+                                Logging.Instance.Log((int)LogOption.ERROR, "Exception in MEFController InitMef:" + ex.Message);
                             }
                         }
                     }
