@@ -404,15 +404,13 @@ namespace DesignPatterns
 
         public static CommandBar GetCommandBarByItemType(this CommandBars cmdbars, string itemType)
         {
-            var objResult = cmdbars[itemType];
-            return objResult;
+            return cmdbars[itemType];
         }
 
         public static CommandBar GetCommandBarByItemType(this DTE2 applicationObject, string itemType)
         {
             var cmdbars = (CommandBars)applicationObject.CommandBars;
-            var objResult = cmdbars[itemType];
-            return objResult;
+            return cmdbars[itemType];
         }
 
         /// <summary>
@@ -862,9 +860,8 @@ namespace DesignPatterns
             object service = null;
             IntPtr serviceIntPtr;
 
-            var retVal = 0;
             var sidGuid = guid;
-            retVal = ((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)serviceProviderObject).QueryService(ref sidGuid,
+            var retVal = ((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)serviceProviderObject).QueryService(ref sidGuid,
                     ref sidGuid, out serviceIntPtr);
 
             if (retVal != 0)
@@ -959,7 +956,7 @@ namespace DesignPatterns
                     return null;
                 }
 
-                var info = (GetProjectInfoDTE(proj)).GetAsService<IProjectInfo>();
+                var info = GetProjectInfoDTE(proj);
                 return new WizardForm(info) { VSWindow = vsWindow };
             }
             catch
@@ -976,10 +973,9 @@ namespace DesignPatterns
         /// <returns>null or first instance of item encountered</returns>
         public static ProjectItem FindProjectItemByName(this EnvDTEProject objProject, string fileName)
         {
-            string mesg = null;
             ProjectItem pi = null;
 
-            mesg = "Project Name: " + objProject.Name;
+            string mesg = "Project Name: " + objProject.Name;
             mesg += Environment.NewLine + "Kind: " + GuessProjectType(objProject);
             try
             {

@@ -97,7 +97,7 @@ namespace DesignPatterns
             if (serviceType == typeof(DTE2))
                 return Dte;
             if (serviceType == typeof(IWin32Window) || serviceType == typeof(IPackageInstall)
-                || serviceType == typeof(Microsoft.VisualStudio.Shell.Package) || serviceType == typeof(IPackageInstall))
+                || serviceType == typeof(Microsoft.VisualStudio.Shell.Package))
                 return this;
 
             if (serviceType == typeof(IWizardWindow))
@@ -148,11 +148,9 @@ namespace DesignPatterns
                 if (!Directory.Exists(Path.Combine(addInDir, "TemplateLibrary")) && File.Exists(zipFile))
                 {
                     Object shell = Activator.CreateInstance(Type.GetTypeFromProgID("Shell.Application"));
-                    object input = shell.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { zipFile });
-                    object output = shell.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { addInDir });
+                    dynamic source = shell.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { zipFile });
+                    dynamic target = shell.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { addInDir });
 
-                    dynamic target = output;
-                    dynamic source = input;
                     target.CopyHere(source.Items());
                     Common.Logging.Instance.Log((int)LogOption.INFORM, "Unpacked  TemplateLibrary in " + addInDir);
 
@@ -195,7 +193,7 @@ namespace DesignPatterns
                         IVsShell shell = this.GetService(typeof(SVsShell)) as IVsShell;
 
                         this._dteInitializer = new DteInitializer(shell, this.InitializeDTE);
-                        _dte = Common.Utils.GetAsService<SDTE>(this) as DTE2; ;
+                        _dte = Common.Utils.GetAsService<SDTE>(this) as DTE2;
 
                     }
                     else
@@ -369,9 +367,7 @@ namespace DesignPatterns
         {
             evval.ErrorMsg = null;
             evval.Result = ResultEnum.UnknownError;
-            int selIndex = evval.SelIndex;
-
-            if (selIndex != 2)
+            if (evval.SelIndex != 2)
             {
                 evval.Result = ResultEnum.Success;
                 return;

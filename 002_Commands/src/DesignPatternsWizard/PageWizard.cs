@@ -18,12 +18,10 @@ namespace DesignPatternsWizard
                 {
                     return this;
                 }
-                object o = null;
-                o = _parentTabWizard == null ? null : (_parentTabWizard as IServiceProvider).GetService(serviceType);
+                object o = _parentTabWizard == null ? null : _parentTabWizard.GetService(serviceType);
                 if (o != null)
                     return o;
-                o = base.GetService(serviceType);
-                return o;
+                return base.GetService(serviceType);
             }
 
 		protected override void OnParentChanged(EventArgs e)
@@ -52,7 +50,7 @@ namespace DesignPatternsWizard
 				try
 				{
 					ev.Result = ResultEnum.UnlicensedLanguageProvider;
-					IWizardWindow wz = (_parentTabWizard as IServiceProvider).GetAsService<IWizardWindow>();
+					IWizardWindow wz = _parentTabWizard.GetAsService<IWizardWindow>();
 					ev.ErrorMsg = crtPattern.CanGeneratePattern(wz) ? "Unlicensed pattern template.Restarting Visual Studio might fix it." : "Unlicensed pattern template";
 				}
 				catch
@@ -74,7 +72,7 @@ namespace DesignPatternsWizard
 			}
 			ev.Files = crtPattern.TemplateFiles.Select(t => t.FileItemName);
 
-			(ilp as IServiceProvider).GetAsService<IProjectInfo>().OnValidatePattern(this, ev);
+			ilp.GetAsService<IProjectInfo>().OnValidatePattern(this, ev);
 			return ev;
 		}
 	}

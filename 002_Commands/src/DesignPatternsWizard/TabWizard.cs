@@ -93,8 +93,7 @@ namespace DesignPatternsWizard
                 {
                     if (serviceType == typeof(ITabWizard) || serviceType == typeof(IServiceProvider))
                             return this;
-                    object o = null;
-                    o = _parentWnd == null ? null : (_parentWnd as IServiceProvider).GetService(serviceType);
+                    object o = _parentWnd == null ? null : _parentWnd.GetService(serviceType);
                     if (serviceType == typeof(IPageWizard))
                     {
                             o = SelectedTab == null ? null :

@@ -115,8 +115,8 @@ namespace DesignPatternsWizard
 				_webBrowserDescription.DocumentCompleted += _webBrowserDescription_DocumentCompleted;
 				UseWaitCursor = true;
 				// disable the 'control' group except for the &Cancel button
-				foreach (var c in Controls)
-					(c as Control).Enabled = false;
+				foreach (Control c in Controls)
+					c.Enabled = false;
 				
 				_splitContainerVertical.Panel1Collapsed = !WizardUtils.ShowFiltersPanel;
 				_buttonFiltersPanel.Text = _splitContainerVertical.Panel1Collapsed ? "Show Filters" : "Hide Filters";
@@ -141,8 +141,8 @@ namespace DesignPatternsWizard
 						{
 							UseWaitCursor = false;
 							// enable the control group
-							foreach (var c in Controls)
-								(c as Control).Enabled = true;
+							foreach (Control c in Controls)
+								c.Enabled = true;
 
 							_wizardPages.Templates = null;
 							if (_langProviders == null)
@@ -217,7 +217,7 @@ namespace DesignPatternsWizard
 									// and reload - for the display !
 									if (bRegValidations)
 									{
-										_toolStripStatusLabel.Text = string.Format("First time registration for the language providers");
+										_toolStripStatusLabel.Text = "First time registration for the language providers";
 										ProjectInfo.RefreshLangProviders();
 										WizardForm_Load(null, null);
 										SetFilters();
@@ -465,9 +465,8 @@ namespace DesignPatternsWizard
 
 		private static void SetColumn(ColumnsEnum cols, ColumnsEnum col, ComboBox cbx, DataGridView dgr)
 		{
-			var add = false;
 			var selVal = cbx.SelectedValue == null ? null : cbx.SelectedValue.ToString();
-			add = string.IsNullOrEmpty(selVal) || selVal == "Any";
+			var add = string.IsNullOrEmpty(selVal) || selVal == "Any";
 
 			cbx.Enabled = ((cols & col) != 0);
 			if (!cbx.Enabled)
@@ -667,7 +666,7 @@ namespace DesignPatternsWizard
 								if (rst.Files == null || rst.Files.Length < 1)
 								{
 									rst.Result = ResultEnum.UnknownError;
-									rst.ErrorMsg = string.Format("Can't generate from bad template");
+									rst.ErrorMsg = "Can't generate from bad template";
 									_toolStripStatusLabel.Text = rst.ErrorMsg;
 									e.Cancel = true;
 									return;
@@ -834,17 +833,13 @@ namespace DesignPatternsWizard
 				return _projectInfo;
 
 			object result = null;
-			if (result != null)
-				return result;
-
 			if (serviceType == typeof (ILanguageProvider) || serviceType == typeof (ILanguageProviderMetaData))
 			{
 				if (_bformLoaded)
 				{
-					var wizardPages = _wizardPages;
-					if (wizardPages.SelectedPattern == null)
+					if (_wizardPages.SelectedPattern == null)
 						return null;
-					result = wizardPages.SelectedPattern.GetService(serviceType);
+					result = _wizardPages.SelectedPattern.GetService(serviceType);
 				}
 				else
 					result = _langProviders == null || _langProviders.FirstOrDefault() == null?

@@ -41,7 +41,7 @@ namespace Common
             {
                 // create and init the repository: index template and localized pattern
                 _repository = new R();
-                _repository.Init(this as ILanguageProvider);
+                _repository.Init(this);
             }
             catch (Exception ex)
             {
@@ -83,7 +83,6 @@ namespace Common
             {
                 return false;
             }
-            Utils.GetAsService<ILanguageProviderMetaData>(ita);
             if (ita.Value == null)
             {
                 return false;
@@ -354,7 +353,6 @@ namespace Common
                     {
                         return null;
                     }
-                    hel = hdiv.NextSibling;
                     hel = hdiv.NextSibling.GetElementsByTagName("p").OfType<HtmlElement>().FirstOrDefault();
                     if (hel == null)
                     {
@@ -441,7 +439,7 @@ namespace Common
                 {
                     // init every pattern
                     ITemplatePattern ipt = new T();
-                    ipt.Init(this as ILanguageProvider, e);
+                    ipt.Init(this, e);
                     return ipt;
                 });
             }

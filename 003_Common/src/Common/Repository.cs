@@ -254,7 +254,6 @@ namespace Common
          try
          {
             string fileName = this.GetCodeFilePath(itf);
-            var ilp = (itf.GetAsService<ITemplatePattern>() as TemplatePattern).GetAsService<ILanguageProvider>();
             switch (itf.StoredAs)
             {
                case StorageType.FileSystem:
@@ -316,7 +315,7 @@ namespace Common
             SavedAs = _ilpmd.SavedAs;
          if (string.IsNullOrEmpty(TemplatesFolder))
          {
-            if (Path.GetFileName(Path.GetFileName(Environment.GetCommandLineArgs()[0])).ToUpperInvariant() == "DEVENV.EXE")
+            if (Path.GetFileName(Environment.GetCommandLineArgs()[0]).ToUpperInvariant() == "DEVENV.EXE")
             {
                string name = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                TemplatesFolder = Path.Combine(name, "TemplateLibrary");

@@ -58,8 +58,7 @@ namespace Common
       {
          if (this.GetType() != typeof(SearchProvider))
          {
-            var name = GetType().Name;
-            Metadata = MEFController.Instance.GetProviderSearchMetadata(name);
+            Metadata = MEFController.Instance.GetProviderSearchMetadata(GetType().Name);
          }
       }
       #region "helper class"

@@ -217,8 +217,7 @@ namespace Common
             {
                 // Either user or lazy package creator created an empty FileTemplates element
                 //  Fixes it for him...
-                var x = GetDefaultFileTemplate();
-                f.Add(x);
+                f.Add(GetDefaultFileTemplate());
             }
             TemplateFiles = f.Elements("FileTemplate").Select(e => new TemplateFile(this, e)).ToArray();
 
@@ -234,8 +233,7 @@ namespace Common
             {
                 // Either user or lazy package creator created an empty TemplateArguments element
                 //  Fixes it for him...
-                var x = GetDefaultArgTemplate();
-                templateArgument.Add(x);
+                templateArgument.Add(GetDefaultArgTemplate());
             }
             Arguments = templateArgument.Elements("TemplateArgument").Select
                 (e => (e.Attribute("IsRuntime") == null || e.Attribute("IsRuntime").Value.ToUpperInvariant() == @"FALSE")
