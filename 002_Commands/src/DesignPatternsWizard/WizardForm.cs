@@ -948,9 +948,9 @@ namespace DesignPatternsWizard
 			 * _wizardPages.SelectedTab which is the one that affect the buttonNext enability - but resides in the project property
 			 * !!! inconsistent editing of project properties from the IPageSetup pages
 			 */
-			var provider = itp.GetAsService<IRepository>();
+			var repository = itp.GetAsService<IRepository>();
 			//updates the rich _richTextBoxDescription
-			provider.UpdateDescription(itp, this);
+			repository.UpdateDescription(itp, this);
 
 			if (itp.Picture == null)
 			{
@@ -959,7 +959,7 @@ namespace DesignPatternsWizard
 				_pictureBox.Image = null;
 			}
 			else
-				provider.UpdatePicture(itp, this);
+				repository.UpdatePicture(itp, this);
 
 			if (_linkLabelOnlineResources.Visible)
 			{
