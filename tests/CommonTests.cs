@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Common;
 using DesignPatternsWizard;
 using Xunit;
@@ -54,7 +55,21 @@ namespace DesignPatterns.Tests
 				Assert.Equal("AppLogger", singleton.Arguments.OfType<TemplateArgument>().Single().Value);
 				Assert.Same(singleton.TemplateFiles.First(), singleton.TemplateFiles.First());
 				Assert.Equal(new[] { false, true }, singleton.Arguments.Select(a => a.IsRuntime).OrderBy(r => r));
+				Assert.All(singleton.Arguments, a => Assert.Same(a, a.GetAsService<ITemplateArgument>()));
 			}
+
+			// a provider with no metadata, a pattern with nothing but its name: the description is looked up, the default arguments added
+			MEFController.ProjectInfo = new TestProjectInfo(CodeLangEnum.CSharp);
+			var plain = XElement.Parse("<PatternTemplate PatternName=\"Plain\" CodeLang=\"CSharp\" />");
+			var pattern = new TemplatePattern();
+			Host.Run(() =>
+			{
+				var error = Host.AnswerMessage(DialogResult.OK);
+				pattern.Init(new UnlistedProvider(), plain);
+				Assert.Null(error());
+			});
+			Assert.Equal(StorageType.Url, pattern.DescriptionStoredAs);
+			Assert.Equal("RootNamespace", plain.Element("TemplateArguments").Element("TemplateArgument").Attribute("ArgumentName").Value);
 		}
 
 		private sealed class UnreadableRepository : Repository
@@ -66,6 +81,10 @@ namespace DesignPatterns.Tests
 		}
 
 		private sealed class UnreadableProvider : BaseLanguageProvider<UnreadableRepository, TemplatePattern>
+		{
+		}
+
+		private sealed class UnlistedProvider : BaseLanguageProvider<Repository, TemplatePattern>
 		{
 		}
 
@@ -103,6 +122,7 @@ namespace DesignPatterns.Tests
 			Assert.Equal(4, MEFController.Instance.LoadedLangProviders.Count());
 
 			Assert.True(lp.UnregisterLP(new Hashtable()));
+			Assert.False(lp.UnregisterLP(new Hashtable()));
 			Assert.Null(Utils.LangProviderRegistration.GetLanguageProviderRegistration("Default VB"));
 			Assert.Empty(Utils.LangProviderRegistration.GetRegisteredLPNames());
 			ProjectInfo.RefreshLangProviders();

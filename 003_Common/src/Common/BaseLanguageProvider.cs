@@ -155,7 +155,6 @@ namespace Common
                     }
                 }
 
-                ret = true;
             }
             catch (Exception ex)
             {
@@ -196,7 +195,7 @@ namespace Common
                         }
 
                         Logging.Instance.Log((int)LogOption.INFORM, "msiDirPath = {0}", msiDirPath);
-                        if (msiDirPath.EndsWith("\\\\"))
+                        if (msiDirPath.EndsWith("\\"))
                         {
                             msiDirPath = msiDirPath.Remove(msiDirPath.Length - 1);
                         }

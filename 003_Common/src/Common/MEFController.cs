@@ -62,6 +62,7 @@ namespace Common
         private CompositionContainer _container;
 
         private volatile static MEFController _instance;
+        private volatile static bool _mefInitialized;
         private static readonly object _syncRoot = new Object();
 
         public static IProjectInfo ProjectInfo { get; set; }
@@ -211,7 +212,7 @@ namespace Common
                         Utils.ShowMessageBox(ParentWnd, "The registered provider '" + missing + "' has not loaded.", "MEFController");
                         Logging.Instance.Log((int)LogOption.WARNING, "The registered provider '" + missing + "' has not loaded.");
                     }
-                    bool hasDuplicates = Instance.LoadedLangProviders
+                    bool hasDuplicates = _loadedLangProviders
                         .ToLookup(p => p.Metadata.ProviderName, StringComparer.InvariantCultureIgnoreCase)
                         .Any(g => g.Count() > 1);
                     if (hasDuplicates)
@@ -337,13 +338,16 @@ namespace Common
 
         private MEFController()
         {
+            _loadedLangProviders = Enumerable.Empty<Lazy<ILanguageProvider, ILanguageProviderMetaData>>();
+            _loadedSearchProviders = Enumerable.Empty<Lazy<SearchProvider, ISearchProviderMetaData>>();
+            AboutWnds = Enumerable.Empty<IAboutWnd>();
         }
 
         public static MEFController Instance
         {
             get
             {
-                if (_instance == null)
+                if (!_mefInitialized)
                 {
                     lock (_syncRoot)
                     {
@@ -354,6 +358,7 @@ namespace Common
                                 _instance = new MEFController();
                                 _instance.DPEntryAssembly = Assembly.GetCallingAssembly();
                                 _instance.InitMEF();
+                                _mefInitialized = true;
                             }
                             catch (Exception ex)
                             {

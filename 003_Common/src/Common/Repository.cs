@@ -104,10 +104,10 @@ namespace Common
       public virtual string GetTemplatePath(string PatternName)
       {
          string filePath = null;
-         switch (_ilpmd.SavedAs)
+         switch (SavedAs)
          {
             case StorageType.FileSystem: filePath = Path.Combine(TemplatesFolder, string.Format("{0}\\{1}", PatternName, PatternName)); break;
-            default: throw new System.NotSupportedException(_ilpmd.SavedAs + " storage type is not supportetd byGetTemplatePath");
+            default: throw new System.NotSupportedException(SavedAs + " storage type is not supportetd byGetTemplatePath");
          }
          return filePath;
       }
@@ -474,7 +474,7 @@ namespace Common
          }
          iww.WBDescription.Tag = url;
 
-         if (File.Exists(url) && string.Compare(url, itp.OnlineResources, true) < 0)
+         if (File.Exists(url) && string.Compare(url, itp.OnlineResources, true) != 0)
             iww.OnlineResources.Visible = !Common.Utils.HideOnlineLink;
          else 
          {
@@ -498,9 +498,8 @@ namespace Common
             {
                 if (path != tag)
                 {
-                    Stream ist = itp.GetAsService<IRepository>()[path];
-                    iww.RTBDescription.LoadFile(ist, streamType);
-                    ist.Close();
+                    using (Stream ist = itp.GetAsService<IRepository>()[path])
+                        iww.RTBDescription.LoadFile(ist, streamType);
                     iww.RTBDescription.Tag = path;
                 }
             }

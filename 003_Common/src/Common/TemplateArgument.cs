@@ -57,7 +57,7 @@ public class TemplateRuntimeArgument : ITemplateArgument, IServiceProvider
 
         public object GetService(Type serviceType)
         {
-            if (serviceType == typeof(TemplateRuntimeArgument) || serviceType == typeof(IServiceProvider))
+            if (serviceType == typeof(TemplateRuntimeArgument) || serviceType == typeof(ITemplateArgument) || serviceType == typeof(IServiceProvider))
                 return this;
             object obj = null;
             if (serviceType == typeof(IProjectInfo))

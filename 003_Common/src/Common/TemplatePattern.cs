@@ -226,7 +226,7 @@ namespace Common
 
             if (templateArgument == null)
             {
-                templateArgument = new XElement("TemplateArgument", GetDefaultArgTemplate());
+                templateArgument = new XElement("TemplateArguments", GetDefaultArgTemplate());
                 templateElem.Add(templateArgument);
             }
             else if (!templateArgument.Elements().Any())
