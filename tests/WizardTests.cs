@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using Common;
 using DesignPatternsWizard;
@@ -98,6 +99,7 @@ namespace DesignPatterns.Tests
 				var wizard = ShowWizard();
 
 				SelectPattern(wizard, "Singleton");
+				var singletonDiagram = wizard.Diagram.Image;
 				Assert.True(wizard.RTBDescription.Visible);
 				Assert.Contains("Ensure a class only has one instance", wizard.RTBDescription.Text);
 				Assert.NotNull(wizard.Diagram.Image);
@@ -105,6 +107,7 @@ namespace DesignPatterns.Tests
 				Assert.Equal("OnlineResources:https://en.wikipedia.org/wiki/Singleton_pattern", wizard.OnlineResources.Text);
 
 				SelectPattern(wizard, "Observer");
+				Assert.Throws<ArgumentException>(() => singletonDiagram.Width);
 				Assert.StartsWith("Observer\n\nIntent\nDefine a one-to-many dependency", wizard.RTBDescription.Text);
 				Assert.EndsWith("Observer.png", (string)wizard.Diagram.Tag);
 				Assert.Equal("OnlineResources:https://en.wikipedia.org/wiki/Observer_pattern", wizard.OnlineResources.Text);
@@ -121,6 +124,24 @@ namespace DesignPatterns.Tests
 				Assert.Equal(observer.Description, wizard.WBDescription.Tag);
 				repository.UpdatePicture(observer, wizard);
 				Assert.Null(wizard.Diagram.Image);
+
+				// the description's preferences reload the wizard, which keeps one title, one language and one handler
+				string title = wizard.Text, language = Host.Find<Control>(wizard, "_labelLang").Text;
+				Form preferences = null;
+				Host.Answer(f =>
+				{
+					preferences = f;
+					Host.Find<Button>(f, "_buttonOk").PerformClick();
+					return true;
+				});
+				var patterns = Grid(wizard).DataSource;
+				var menu = Host.Field<ContextMenuStrip>(wizard, "_contextMenuStripDescription");
+				Invoke(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(menu.Items[0]));
+				Host.WaitFor(() => Grid(wizard).DataSource != patterns, "the reload");
+				Assert.True(preferences.IsDisposed);
+				Assert.Equal(title, wizard.Text);
+				Assert.Equal(language, Host.Find<Control>(wizard, "_labelLang").Text);
+				Assert.Single(Host.Field<Delegate>(wizard.WBDescription, "DocumentCompleted").GetInvocationList());
 			});
 		}
 
@@ -293,33 +314,64 @@ namespace DesignPatterns.Tests
 			});
 		}
 
+		/// <summary>About for the project's wizard, then its online check: the information shown and the check's message</summary>
+		private static Tuple<string, string> AboutAndCheck(IProjectInfo pi = null)
+		{
+			var wizard = ShowWizard(pi);
+			string info = null;
+			Func<string> offer = null;
+			Host.Answer(f =>
+			{
+				info = Host.Find<TextBox>(f, "_textBoxInfo").Text;
+				offer = Host.AnswerMessage(DialogResult.No);
+				f.BeginInvoke((Action)(() =>
+				{
+					Host.Find<Button>(f, "_buttonCheck4NewVersion").PerformClick();
+					f.Close();
+				}));
+				return true;
+			});
+			Host.Find<Button>(wizard, "_buttonAbout").PerformClick();
+			return Tuple.Create(info.Substring(info.IndexOf(" Assembly Version:")), offer());
+		}
+
+		/// <summary>a project whose ProjectInfo comes from an assembly of the version given</summary>
+		private static IProjectInfo ProjectOfVersion(Version version)
+		{
+			var type = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Shop") { Version = version }, AssemblyBuilderAccess.Run)
+				.DefineDynamicModule("Shop").DefineType("ShopProjectInfo", TypeAttributes.Public, typeof(TestProjectInfo));
+			var il = type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+			il.Emit(OpCodes.Ldarg_0);
+			il.Emit(OpCodes.Ldc_I4, (int)CodeLangEnum.CSharp);
+			il.Emit(OpCodes.Call, typeof(TestProjectInfo).GetConstructors().Single());
+			il.Emit(OpCodes.Ret);
+			return (IProjectInfo)Activator.CreateInstance(type.CreateType());
+		}
+
 		[Fact]
 		public void AboutShowsTheVersionAndChecksOnline()
 		{
 			UseProvider(CodeLangEnum.CSharp);
 			Host.Run(() =>
 			{
-				var wizard = ShowWizard();
-				string info = null;
-				Func<string> offer = null;
-				Host.Answer(f =>
-				{
-					info = Host.Find<TextBox>(f, "_textBoxInfo").Text;
-					offer = Host.AnswerMessage(DialogResult.No);
-					f.BeginInvoke((Action)(() =>
-					{
-						Host.Find<Button>(f, "_buttonCheck4NewVersion").PerformClick();
-						f.Close();
-					}));
-					return true;
-				});
-				Host.Find<Button>(wizard, "_buttonAbout").PerformClick();
-
-				Assert.StartsWith(" Assembly Version:1" + Environment.NewLine + " Assembly FileVersion:1.0.0.0", info.Substring(info.IndexOf(" Assembly Version:")));
-				Assert.Contains(" Assembly Company:Design Patterns", info);
-				Assert.Equal("Version 1.1 is available online.\r\nWould you like to download it?", offer());
+				var about = AboutAndCheck();
+				Assert.StartsWith(" Assembly Version:1.0" + Environment.NewLine + " Assembly FileVersion:1.0.0.0", about.Item1);
+				Assert.Contains(" Assembly Company:Design Patterns", about.Item1);
+				Assert.Equal("Version 1.1 is available online.\r\nWould you like to download it?", about.Item2);
 				Assert.Equal(DateTime.Today, Utils.LastOnlineCheck);
 			});
+
+			// installed 1.10, with 1.9 online: 1.10 is shown and 1.9 is not newer
+			string doc = Path.GetTempFileName();
+			File.WriteAllText(doc, "<LatestVersion Version=\"1.9\" Url=\"http://wizard-updates.example/DesignPatterns-1.9.vsix\" />");
+			Utils.SetSetting("UpdateUrl", new Uri(doc).AbsoluteUri);
+			Host.Installed(new Version(1, 10), () => Host.Run(() =>
+			{
+				var about = AboutAndCheck(ProjectOfVersion(new Version(1, 10)));
+				Assert.StartsWith(" Assembly Version:1.10" + Environment.NewLine, about.Item1);
+				Assert.Equal("There is no new version available online.\r\nCheck back in a few days.", about.Item2);
+			}));
+			File.Delete(doc);
 
 			// the version last seen online, the same as the installed 1.1, is not announced
 			Utils.LastOnlineVer = "1.1";

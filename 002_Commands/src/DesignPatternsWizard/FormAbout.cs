@@ -15,7 +15,7 @@ namespace DesignPatternsWizard
 {
 	public partial class FormAbout : Form, IAboutWnd
 	{
-		float _assemblyVer;
+		Version _assemblyVer;
 
 
 
@@ -51,15 +51,16 @@ namespace DesignPatternsWizard
 					}
 				}
 				else
-					if( newVersion > _assemblyVer || newVersion == 0.0f )
+					if( new Version( newVersion.ToString( "0.0##", CultureInfo.InvariantCulture ) ) > _assemblyVer || newVersion == 0.0f )
 						Process.Start( "http://wizard-home.example/" );
 					else
 						MessageBox.Show( this, 
 							"There is no new version available online.\r\nCheck back in a few days.", 
 							"No new version is available" );
 			}
-			catch
+			catch( Exception ex )
 			{
+				MessageBox.Show( this, ex.Message, "Unable to check online for a new version" );
 			}
 			finally
 			{
@@ -91,10 +92,9 @@ namespace DesignPatternsWizard
 				IProjectInfo pinfo = Utils.GetAsService<IProjectInfo>( ww );
 				Assembly asm = pinfo.GetType( ).Assembly;
 				Version ver = asm.GetName( ).Version;
-				_assemblyVer = float.Parse( string.Format( "{0}.{1}", ver.Major, ver.Minor ), 
-					CultureInfo.InvariantCulture.NumberFormat );
+				_assemblyVer = new Version( ver.Major, ver.Minor );
 				_textBoxInfo.Text += string.Format( " Assembly Version:{0}", 
-					_assemblyVer.ToString( CultureInfo.InvariantCulture ) );
+					_assemblyVer );
 
 				AssemblyFileVersionAttribute fileVersionAttr = Utils.GetAssemblyAttribute<AssemblyFileVersionAttribute>( asm );
 				if( fileVersionAttr != null )

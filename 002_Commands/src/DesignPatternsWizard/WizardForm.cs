@@ -112,6 +112,7 @@ namespace DesignPatternsWizard
 				_webBrowserDescription.WebBrowserShortcutsEnabled = false;
 				// prepare _webBrowserDescription in order to receive formated strings from C#
 				_webBrowserDescription.ObjectForScripting = this;
+				_webBrowserDescription.DocumentCompleted -= _webBrowserDescription_DocumentCompleted;
 				_webBrowserDescription.DocumentCompleted += _webBrowserDescription_DocumentCompleted;
 				UseWaitCursor = true;
 				// disable the 'control' group except for the &Cancel button
@@ -152,7 +153,7 @@ namespace DesignPatternsWizard
 								return;
 							}
 						  
-							Text += string.Format(" - Project: {0}, Lang:{1}, Assembly Version:{2}", _projectInfo.ProjectName, _projectInfo.CodeLang, MEFController.Instance.DPEntryAssembly.GetName().Version);
+							Text = Text.Split(new[] { " - Project: " }, StringSplitOptions.None)[0] + string.Format(" - Project: {0}, Lang:{1}, Assembly Version:{2}", _projectInfo.ProjectName, _projectInfo.CodeLang, MEFController.Instance.DPEntryAssembly.GetName().Version);
 							if (resultTask.Result != null)
 							{
 								_wizardPages.Templates = resultTask.Result;
@@ -170,7 +171,7 @@ namespace DesignPatternsWizard
 									var name = InputLanguage.CurrentInputLanguage.Culture.Parent == null ?
 										InputLanguage.CurrentInputLanguage.Culture.DisplayName :
 										InputLanguage.CurrentInputLanguage.Culture.Parent.DisplayName;
-									_labelLang.Text += name;
+									_labelLang.Text = "The local language is " + name;
 								}
 								catch (Exception ) { }
 								_comboBoxCulture.SelectedItem = InputLanguage.CurrentInputLanguage.Culture.ThreeLetterISOLanguageName;
@@ -233,6 +234,7 @@ namespace DesignPatternsWizard
 										WizardForm_Load(config, null);
 										SetFilters();
 									}
+									config.Dispose();
 									return;
 								}
 							}
@@ -1036,6 +1038,7 @@ namespace DesignPatternsWizard
 			{
 				Logging.Instance.Log((int)LogOption.ERROR, "Exception thrown in _buttonConfig_Click: {0}", ex.Message);
 			}
+			dlgConfig.Dispose();
 		}
 		#endregion
 
@@ -1212,7 +1215,10 @@ namespace DesignPatternsWizard
 
 		public void LoadImageFromStream(Stream strp)
 		{
+		  var previous = _pictureBox.Image;
 		  _pictureBox.Image = Image.FromStream(strp);
+		  if (previous != null)
+		    previous.Dispose();
 		}
 
 		#region Hightlights searching-by letter
@@ -1298,6 +1304,7 @@ namespace DesignPatternsWizard
 					WizardForm_Load(dlgConfig, null);
 					SetFilters();
 				}
+				dlgConfig.Dispose();
 			}
 		}
 	}

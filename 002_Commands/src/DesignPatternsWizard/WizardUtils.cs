@@ -11,7 +11,8 @@ namespace DesignPatternsWizard
 	{
 		public static bool HasEscalatedPrivileges(WindowsBuiltInRole role)
 		{
-			return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(role);
+			using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
+				return new WindowsPrincipal(identity).IsInRole(role);
 		}
 
 		public static bool ShowFiltersPanel
