@@ -94,12 +94,13 @@ namespace DesignPatterns
           {
             var asm = Assembly.GetExecutingAssembly();
             var version = asm.GetName().Version;
-            var currVer = float.Parse(string.Format("{0}.{1}", version.Major, version.Minor), CultureInfo.InvariantCulture.NumberFormat);
+            var currVer = new Version(version.Major, version.Minor);
             if (version.Minor % 2 == 0)// stable release, even minor version
             {
               string newUri;
               float newVer;
-              if (Utils.NewOnlineVersionExists(out newUri, out newVer) && newVer > currVer && (Convert.ToInt32(newVer * 100.0f) % 2 == 0)
+              Version onlineVer;
+              if (Utils.NewOnlineVersionExists(out newUri, out newVer) && (onlineVer = new Version(newVer.ToString("0.0##", CultureInfo.InvariantCulture))) > currVer && (onlineVer.Minor % 2 == 0)
                 && Utils.ShowModalDlg("Version " + newVer.ToString(CultureInfo.InvariantCulture) + " is available online.\r\n"
                                    + "Would you like to download and install it instead?", "A newer version than the current " + currVer + " is available",
                                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
@@ -176,6 +177,7 @@ namespace DesignPatterns
           catch (Exception e)
           {
             Logging.Instance.Log(1, "Exception thrown in Commit getting the window handle: " + e.ToString());
+            throw;
           }
           finally
           {

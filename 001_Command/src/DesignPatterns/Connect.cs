@@ -257,6 +257,7 @@ namespace DesignPatterns
 					{
                         
                         bool ret = ShowWizardWindow();
+						handled = true;
 						Logging.Instance.Log(Logging.LEVELALL, "In Exec: ShowWizardWindow returned :{0}", ret);
 
 					}
@@ -290,6 +291,8 @@ namespace DesignPatterns
 			if (service == null)
 			{
 				MessageBox.Show(this, string.Format("The wizard for project {0} and the {1} language\r\n did not implemented correctly the IServiceProvider interface", TargetProject.Name, TargetProject.GuessProjectType()));
+				_wizWindow.Dispose();
+				_wizWindow = null;
 				return false;
 			}
 
@@ -471,7 +474,10 @@ namespace DesignPatterns
 
 							evgen.ErrorMsg = "Can not AddNewItem to _applicationObject.ItemOperations";
 
-							return;
+							if (File.Exists(itemF.fileNameCopy))
+								File.Delete(itemF.fileNameCopy);
+
+							break;
 						}
 
 						if (iProjInfo.CodeLang != CodeLangEnum.CS && iProjInfo.CodeLang != CodeLangEnum.VB)

@@ -142,8 +142,9 @@ namespace DesignPatterns
                         break;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(vsWindow, ex.Message, "Unable to search online");
             }
         }
 
@@ -758,7 +759,7 @@ namespace DesignPatterns
                 {
                     try
                     {
-                        return p.Value is EnvDTE.Property;
+                        return !(p.Value is Properties);
                     }
                     catch (Exception)
                     {

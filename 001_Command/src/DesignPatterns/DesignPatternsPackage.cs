@@ -311,6 +311,8 @@ namespace DesignPatterns
             if(ipi == null)
             {
                 MessageBox.Show(this, string.Format("The wizard for project {0} and the {1} language\r\n did not implemented correctly the IServiceProvider interface", TargetProject.Name, DTEUtils.GuessProjectType(TargetProject)));
+                _wizWindow.Dispose();
+                _wizWindow = null;
                 return false;
             }
 
@@ -621,7 +623,9 @@ namespace DesignPatterns
                         evgen.ErrorMsg = "Unable to add ProjectItem";
                         bFailed = true;
                         evgen.ErrorMsg = "Can not AddNewItem to _applicationObject.ItemOperations";
-                        return;
+                        if (File.Exists(fd.fileNameCopy))
+                            File.Delete(fd.fileNameCopy);
+                        break;
                     }
                     if (ipi.CodeLang != CodeLangEnum.JS && ipi.CodeLang != CodeLangEnum.CSS)
                         pi.Name = fd.itemName;
